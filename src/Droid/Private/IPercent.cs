@@ -1,0 +1,7 @@
+namespace Ghost.Droid.Private
+{
+    public interface IPercent
+    {
+        float GetPercent();
+    }
+}
