@@ -6,6 +6,7 @@ using Android.Provider;
 using Ghost.Shared.Core;
 using Ghost.Shared.Util;
 using Java.IO;
+using File = Java.IO.File;
 using Uri = Android.Net.Uri;
 
 namespace Ghost.Droid.Core

@@ -5,6 +5,7 @@ using Ghost.Shared.Core;
 using Android.Media;
 using Ghost.Droid.Util;
 using Java.IO;
+using File = Java.IO.File;
 
 namespace Ghost.Droid.Core
 {

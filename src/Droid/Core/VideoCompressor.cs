@@ -3,6 +3,7 @@ using Android.Net;
 using Ghost.Shared.Core;
 using Ghost.Shared.Util;
 using Java.IO;
+using File = Java.IO.File;
 using Xamarin.MP4Transcoder;
 using Uri = Android.Net.Uri;
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Android.App;
 using Android.Widget;
+using Orientation = Android.Widget.Orientation;
 using Android.Views;
 using Android.Graphics;
 

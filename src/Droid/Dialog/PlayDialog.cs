@@ -4,6 +4,7 @@ using Android.App;
 using Android.Media;
 using Android.OS;
 using Android.Widget;
+using Orientation = Android.Widget.Orientation;
 using Android.Graphics;
 using Android.Content;
 using Android.Net;
@@ -12,7 +13,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Text;
 using Android.Util;
-using Java.Interop;
 
 using Ghost.Shared.Core;
 using Ghost.Shared.Util;

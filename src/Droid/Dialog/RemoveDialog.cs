@@ -34,10 +34,10 @@ namespace Ghost.Droid.Dialog {
 
         /// <summary>
         /// The friend's side is offered only for outbound rows whose state is at or beyond
-        /// Extracted. This relies on the enum's order.
+        /// Completed. This relies on the enum's order.
         /// </summary>
         bool IsDeletablePeer() {
-            if (row.State < Row.StateEnum.Extracted) {
+            if (row.State < Row.StateEnum.Completed) {
                 return false;
             }
 

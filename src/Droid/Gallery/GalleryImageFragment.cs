@@ -160,6 +160,11 @@ namespace Ghost.Droid.Gallery
             protected GlideTarget(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
             {
             }
+
+            public override void OnResourceReady(Java.Lang.Object resource, Com.Bumptech.Glide.Request.Transition.ITransition transition)
+            {
+                view.SetImageDrawable(resource as Drawable);
+            }
         }
     }
 }

@@ -7,6 +7,7 @@ using Android.Runtime;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
+using Ghost.Droid.Private;
 using Ghost.Shared.Core;
 using Ghost.Shared.Util;
 

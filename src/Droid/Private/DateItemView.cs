@@ -3,6 +3,7 @@ using Android.Content.Res;
 using Android.Graphics;
 using Android.Views;
 using Android.Widget;
+using Orientation = Android.Widget.Orientation;
 using Ghost.Droid.Util;
 
 namespace Ghost.Droid.Private

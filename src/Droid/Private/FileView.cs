@@ -1,13 +1,11 @@
 using Android.Content;
 using Android.Graphics;
 using Android.Media;
-using Android.Media.Audiofx;
 using Android.Net;
 using Android.Text;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Ghost.Droid.Service;
 using Ghost.Droid.Util;
 using Ghost.Shared.Core;
 
@@ -103,9 +101,9 @@ namespace Ghost.Droid.Private
                 return;
             }
 
-            // Relies on the order of Row.StateEnum: states up to Delivered show the transfer
+            // Relies on the order of Row.StateEnum: states up to Flowing show the transfer
             // arrow, and later states show the thumbnail given to the constructor.
-            if (row.State <= Row.StateEnum.Delivered)
+            if (row.State <= Row.StateEnum.Flowing)
             {
                 iconView.SetImageResource(row.Flow == Row.FlowEnum.OutBound ? Resource.Drawable.tool_upload : Resource.Drawable.tool_download);
 

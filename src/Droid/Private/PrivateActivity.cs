@@ -5,7 +5,6 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
 using Android.Net;
-using Android.Nfc;
 using Android.OS;
 using Android.Runtime;
 using Android.Support.V7.App;
@@ -13,10 +12,8 @@ using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
 using Ghost.Droid.Core;
-using Ghost.Droid.Shared;
 using Ghost.Droid.Util;
 using Ghost.Shared.Core;
-using Xamarin.Android.MP4Transcoder;
 using static Android.Support.V7.Widget.RecyclerView;
 using System.IO;
 using Ghost.Shared.Util;
@@ -336,7 +333,7 @@ namespace Ghost.Droid.Private
             string message = string.Empty;
             bool first = true;
 
-            foreach (var peer in peers)
+            foreach (Peer peer in peers)
             {
                 if(GetPeerID() == peer.PeerID)
                 {

@@ -8,10 +8,12 @@ using Android.Text;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
+using Orientation = Android.Widget.Orientation;
 using Ghost.Droid.Util;
 using Ghost.Shared.Core;
 using Ghost.Shared.Util;
 using Java.IO;
+using File = Java.IO.File;
 using Uri = Android.Net.Uri;
 
 namespace Ghost.Droid.Private

@@ -8,7 +8,6 @@ using Android.Views;
 using Android.Webkit;
 using Android.Widget;
 using Ghost.Shared.Core;
-using Ghost.Shared.File;
 using Ghost.Shared.Util;
 
 namespace Ghost.Droid.Private

@@ -523,9 +523,9 @@ namespace Ghost.Droid.Private
             {
                 if (wrapper.IsRow())
                 {
-                    // Only rows at State.Before or later are refreshed, relying on the declared
-                    // order of State.
-                    if (wrapper.GetRow().State >= State.Before)
+                    // Only rows at Alone or later are refreshed, relying on the declared
+                    // order of Row.StateEnum.
+                    if (wrapper.GetRow().State >= Row.StateEnum.Alone)
                     {
                         NotifyItemChanged(index, new RepeatTrigger());
                     }

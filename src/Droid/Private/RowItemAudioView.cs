@@ -3,7 +3,6 @@ using Android.Content;
 using Android.Graphics;
 using Android.Views;
 using Android.Widget;
-using Ghost.Droid.ContentsProvider;
 using Ghost.Droid.Dialog;
 using Ghost.Droid.Util;
 using Ghost.Shared.Core;

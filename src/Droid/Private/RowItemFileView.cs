@@ -6,12 +6,12 @@ using Android.Support.V4.Content;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
-using Ghost.Droid.ContentsProvider;
 using Ghost.Droid.Dialog;
 using Ghost.Droid.Util;
 using Ghost.Shared.Core;
 using Ghost.Shared.Util;
 using Java.IO;
+using File = Java.IO.File;
 using Java.Lang;
 
 namespace Ghost.Droid.Private

@@ -157,9 +157,9 @@ namespace Ghost.Droid.Private
 
             HideAllView();
 
-            // Inbound rows at or below Waiting in the state enum's order have no image to show
+            // Inbound rows at or below Flowing in the state enum's order have no image to show
             // yet, so the document icon stands in. All other rows load the thumbnail.
-            if (row.Flow == Row.FlowEnum.InBound && row.State <= Row.StateEnum.Waiting)
+            if (row.Flow == Row.FlowEnum.InBound && row.State <= Row.StateEnum.Flowing)
             {
                 UpdateFile(row);
             }

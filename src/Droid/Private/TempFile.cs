@@ -1,5 +1,6 @@
 using Android.Net;
 using Java.IO;
+using File = Java.IO.File;
 using System;
 
 using Ghost.Shared.Util;

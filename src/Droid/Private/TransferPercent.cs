@@ -1,13 +1,11 @@
 using System;
 using Android.Content;
 using Android.Media;
-using Android.Media.Audiofx;
 using Android.Net;
 using Android.Text;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Ghost.Droid.Service;
 using Ghost.Droid.Util;
 
 namespace Ghost.Droid.Private

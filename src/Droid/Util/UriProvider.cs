@@ -2,6 +2,7 @@ using Android.Net;
 using Ghost.Droid.Util;
 using Ghost.Shared.Core;
 using Java.IO;
+using File = Java.IO.File;
 using static Ghost.Shared.Core.Row;
 
 namespace Ghost.Droid.Util {
@@ -71,10 +72,10 @@ namespace Ghost.Droid.Util {
          }
          Uri uri = null;
          // Outbound files live at their original location, inbound ones only once the transfer has
-         // reached at least Transfered.
+         // reached at least Completed.
          if (flow == FlowEnum.OutBound) {
             uri = new RealPath(meta.Path).GetUri();
-         } else if (flow == FlowEnum.InBound & state >= StateEnum.Transfered) {
+         } else if (flow == FlowEnum.InBound & state >= StateEnum.Completed) {
             // The decrypted download path is wrapped as a file Uri so callers can use Uri.Path
             // uniformly.
             uri = Android.Net.Uri.Parse("file://" + new TransferFileUri(rowKey).DownloadDecrypted());
@@ -91,7 +92,7 @@ namespace Ghost.Droid.Util {
          Uri uri = null;
          if (row.Flow == FlowEnum.OutBound) {
             uri = new RealPath(fileMeta.Path).GetUri();
-         } else if (row.Flow == FlowEnum.InBound & row.State >= StateEnum.Transfered) {
+         } else if (row.Flow == FlowEnum.InBound & row.State >= StateEnum.Completed) {
             uri = Android.Net.Uri.Parse("file://" + new TransferFileUri(row.RowKey).DownloadDecrypted());
          }
          return uri;

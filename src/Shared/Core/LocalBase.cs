@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 using SQLite;
 using Android.OS;
-using Android.Support.V4.Graphics;
 using Ghost.Shared.Util;
 
 namespace Ghost.Shared.Core

@@ -256,8 +256,8 @@ namespace Ghost.Shared.Core
     }
 
     /// <summary>
-    /// A pending invite is withdrawn remotely first, while a joined peer is dropped only locally;
-    /// other states do nothing.
+    /// A connected peer (Invite) is outvited remotely first, while a pending one (Outvite) is
+    /// dropped only locally.
     /// </summary>
     public void Remove(Peer peer)
     {
@@ -270,7 +270,7 @@ namespace Ghost.Shared.Core
       {
         Outvite(peer);
       }
-      else if (peer.State == Peer.StateEnum.Join)
+      else if (peer.State == Peer.StateEnum.Outvite)
       {
         RemoveToList(peer);
       }

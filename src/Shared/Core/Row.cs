@@ -1,5 +1,4 @@
 using System;
-using Org.Json;
 using Ghost.Shared.Util;
 using System.Collections.Generic;
 using System.Collections;

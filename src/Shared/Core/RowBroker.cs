@@ -101,7 +101,7 @@ namespace Ghost.Shared.Core
         public List<Row> GetInBoundCompleted()
         {
             var result = new List<Row>();
-            foreach (var row in rowList)
+            foreach (Row row in rowList)
             {
                 if (row.Flow != Row.FlowEnum.InBound)
                     continue;
@@ -120,7 +120,7 @@ namespace Ghost.Shared.Core
         public List<Row> GetInBoundCompleted(long fromTimestamp)
         {
             var result = new List<Row>();
-            foreach (var row in rowList)
+            foreach (Row row in rowList)
             {
                 if (row.Flow != Row.FlowEnum.InBound)
                     continue;
@@ -182,7 +182,7 @@ namespace Ghost.Shared.Core
                 fireBase.Clear();
 
             var rows = new List<Row>();
-            foreach (var row in rowList)
+            foreach (Row row in rowList)
                 rows.Add(row);
 
             foreach (var row in rows)
@@ -216,7 +216,7 @@ namespace Ghost.Shared.Core
         /// </summary>
         public void ResetExpired()
         {
-            foreach (var row in rowList)
+            foreach (Row row in rowList)
             {
                 if (row.Pin)
                     continue;
@@ -236,7 +236,7 @@ namespace Ghost.Shared.Core
         public void RemoveExpired(long max)
         {
             var expiredRowList = new List<Row>();
-            foreach (var row in rowList)
+            foreach (Row row in rowList)
             {
                 if (row.Pin)
                     continue;
@@ -532,9 +532,9 @@ namespace Ghost.Shared.Core
         {
             try
             {
-                if (File.Exists(path))
+                if (System.IO.File.Exists(path))
                 {
-                    File.Delete(path);
+                    System.IO.File.Delete(path);
                     return true;
                 }
                 return false;

@@ -30,7 +30,7 @@ namespace Android.OS
 
         public bool IsCurrentThread => System.Threading.Thread.CurrentThread == thread;
 
-        private static long Now => Environment.TickCount64;
+        private static long Now => System.Environment.TickCount64;
 
         internal void Enqueue(Action action, long delayMillis, object token)
         {

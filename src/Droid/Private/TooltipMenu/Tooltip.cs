@@ -226,8 +226,8 @@ namespace Ghost.Droid.Private.TooltipMenu
 
         private bool IsRemovable()
         {
-            // Relies on the state enum order: any state ordered before Success cannot be removed.
-            if (row.State < Row.StateEnum.Success)
+            // Relies on the state enum order: any state ordered before Completed cannot be removed.
+            if (row.State < Row.StateEnum.Completed)
             {
                 return false;
             }

@@ -1,0 +1,199 @@
+// Stand-in for the device's owner: starts the app as the launcher does and carries out the host's
+// commands (PLAN.md "The host example"), returning what the screen then shows. example/Program.cs reads
+// the commands; tests can call Start and Command the same way.
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using State = Android.App.Activity.LifeState;
+
+namespace Stubs
+{
+    public static partial class Device
+    {
+        /// <summary>
+        /// Starts the app in the assembly: its Application subclass made through the (IntPtr, JniHandleOwnership)
+        /// constructor, OnCreate, then the activity marked MainLauncher. Returns the first screen.
+        /// </summary>
+        public static string Start(Assembly app)
+        {
+            Looper.MainLooper.Run(() =>
+            {
+                var types = app.GetTypes();
+                var applicationType = types.Single(t => t.IsSubclassOf(typeof(Application)) && !t.IsAbstract);
+                Application = (Application)Activator.CreateInstance(applicationType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
+                    new object[] { IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer }, null);
+                Application.OnCreate();
+                var main = types.Single(t => ((ActivityAttribute)Attribute.GetCustomAttribute(t, typeof(ActivityAttribute)))?.MainLauncher == true);
+                var intent = new Intent(Application, main).SetAction(Intent.ActionMain).AddCategory(Intent.CategoryLauncher).AddFlags(ActivityFlags.NewTask);
+                StartActivity(Application, intent, -1);
+            });
+            Settle();
+            return Screen();
+        }
+
+        /// <summary>Lets the main loop run what is due now and what that posts in turn.</summary>
+        public static void Settle()
+        {
+            for (int i = 0; i < 10; i++)
+                Looper.MainLooper.Idle();
+        }
+
+        /// <summary>
+        /// Carries out one host command and returns its output followed by the screen; null for `quit`.
+        /// </summary>
+        public static string Command(string line)
+        {
+            var parts = (line ?? "quit").Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0)
+                return "";
+            string output = null;
+            int n = 0;
+            bool numbered = parts.Length > 1 && int.TryParse(parts[1], out n);
+            switch (parts[0])
+            {
+                case "quit":
+                    return null;
+                case "screen":
+                    break;
+                case "tap":
+                case "hold":
+                    if (!numbered || !(parts[0] == "tap" ? Stubs.Screen.Tap(n) : Stubs.Screen.Hold(n)))
+                        output = "no view " + (parts.Length > 1 ? parts[1] : "given") + " to " + parts[0];
+                    break;
+                case "type":
+                    string text = numbered ? line.Trim().Substring(line.Trim().IndexOf(parts[1], parts[0].Length, StringComparison.Ordinal) + parts[1].Length).TrimStart() : null;
+                    if (!numbered || !Stubs.Screen.Type(n, text))
+                        output = "no view " + (parts.Length > 1 ? parts[1] : "given") + " to type into";
+                    break;
+                case "back":
+                    Looper.MainLooper.Run(Back);
+                    break;
+                case "up":
+                    if (!Looper.MainLooper.Run(Up))
+                        output = "no up button";
+                    break;
+                case "wait":
+                    if (!numbered)
+                        output = "wait needs milliseconds";
+                    else
+                        System.Threading.Thread.Sleep(n);
+                    break;
+                case "pick":
+                    var files = parts.Skip(1).Select(f => System.IO.Path.GetFullPath(f)).ToArray();
+                    output = Looper.MainLooper.Run(() => Pick(files));
+                    break;
+                case "cancel":
+                    output = Looper.MainLooper.Run(Cancel);
+                    break;
+                case "mic":
+                    if (parts.Length < 2)
+                        output = "mic needs a file";
+                    else
+                        MicrophoneFile = System.IO.Path.GetFullPath(parts[1]);
+                    break;
+                case "offline":
+                case "online":
+                    Online = parts[0] == "online";
+                    break;
+                case "home":
+                    Looper.MainLooper.Run(Home);
+                    break;
+                case "resume":
+                    Looper.MainLooper.Run(Resume);
+                    break;
+                case "notifications":
+                    output = Looper.MainLooper.Run(() => Notifications.Count == 0 ? "no notifications"
+                        : string.Join("\n", Notifications.Select((n, i) => (i + 1) + ". " + n.notification)));
+                    break;
+                case "open":
+                    if (!numbered || !Looper.MainLooper.Run(() => Open(n)))
+                        output = "no notification " + (parts.Length > 1 ? parts[1] : "given");
+                    break;
+                case "opened":
+                    output = Looper.MainLooper.Run(() => Opened.Count == 0 ? "nothing opened" : string.Join("\n", Opened.Select((o, i) => (i + 1) + ". " + o)));
+                    break;
+                default:
+                    output = "unknown command: " + parts[0];
+                    break;
+            }
+            Settle();
+            return (output == null ? "" : output + "\n") + Screen();
+        }
+
+        /// <summary>Opens notification n (from 1) as a tap on it does: its content intent is sent; an auto-cancel one goes.</summary>
+        public static bool Open(int n)
+        {
+            if (n < 1 || n > Notifications.Count)
+                return false;
+            var notification = Notifications[n - 1].notification;
+            if (notification.AutoCancel)
+                Notifications.RemoveAt(n - 1);
+            try
+            {
+                notification.ContentIntent?.Send();
+            }
+            catch (PendingIntent.CanceledException)
+            {
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// What the device shows: the top activity's class and title, its views, the dialogs and popup menus
+        /// over it (numbered for tap, hold and type), the toasts since the last screen and the notification count.
+        /// </summary>
+        public static string Screen()
+        {
+            Stubs.Screen.Clear();
+            return Looper.MainLooper.Run(() =>
+            {
+                var text = new StringBuilder();
+                var top = TopActivity;
+                if (top == null)
+                    text.AppendLine("== app closed");
+                else if (InBackground)
+                    text.AppendLine("== launcher (the app is in the background; `resume` brings it back)");
+                else if (PendingRequest != null)
+                    text.AppendLine("== other app: " + PendingRequest + " (answer with `pick FILE...` or `cancel`)");
+                else
+                {
+                    text.AppendLine("== " + top.GetType().Name + " \"" + TitleOf(top) + "\"" + (HasUp(top) ? " [up]" : ""));
+                    text.Append(Stubs.Screen.Tree(top.Window, 1));
+                    foreach (var dialog in Dialogs.Where(d => d.OwnerActivity == null || d.OwnerActivity == top).ToList())
+                    {
+                        text.AppendLine("-- dialog " + dialog.GetType().Name);
+                        text.Append(Stubs.Screen.Tree(dialog.Window, 1));
+                    }
+                    Android.Widget.PopupMenu[] popups;
+                    lock (Popups)
+                        popups = Popups.ToArray();
+                    foreach (var popup in popups)
+                    {
+                        text.AppendLine("-- popup");
+                        text.Append(Stubs.Screen.Tree(popup, 1));
+                    }
+                }
+                lock (Toasts)
+                {
+                    foreach (var toast in Toasts)
+                        text.AppendLine("toast \"" + toast.Replace("\n", "\\n") + "\"");
+                    Toasts.Clear();
+                }
+                text.AppendLine("notifications: " + Notifications.Count);
+                return text.ToString();
+            });
+        }
+
+        private static string TitleOf(Activity activity)
+        {
+            if (activity is Android.Support.V7.App.AppCompatActivity compat)
+                return compat.SupportActionBar?.Title ?? activity.Title;
+            return activity.ActionBar?.Title ?? activity.Title;
+        }
+    }
+}
