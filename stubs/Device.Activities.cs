@@ -1,6 +1,6 @@
 // Stand-in for the device's activity manager and window list: the app, its back stack of activities
 // with their lifecycle, the dialogs shown, the notifications posted, the permissions granted and the
-// system services. Everything here runs on the main thread (Looper.MainLooper).
+// system services. Everything here runs on the main thread (the public calls go there themselves).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,7 +28,7 @@ namespace Stubs
         public static readonly List<Dialog> Dialogs = new List<Dialog>();
 
         /// <summary>The notifications posted and not cancelled, oldest first.</summary>
-        public static readonly List<(string tag, int id, Notification notification)> Notifications = new List<(string, int, Notification)>();
+        public static readonly List<(int id, Notification notification)> Notifications = new List<(int, Notification)>();
 
         /// <summary>The permissions the user has allowed (none at first).</summary>
         public static readonly HashSet<string> GrantedPermissions = new HashSet<string>();
@@ -54,8 +54,6 @@ namespace Stubs
                     return new ClipboardManager();
                 case Context.NotificationService:
                     return NotificationManager.Instance;
-                case Context.LayoutInflaterService:
-                    return LayoutInflater.From(context);
                 default:
                     return null;
             }
@@ -93,26 +91,15 @@ namespace Stubs
 
         private static void Launch(Type type, Intent intent, Activity caller, int requestCode)
         {
-            var attribute = (ActivityAttribute)Attribute.GetCustomAttribute(type, typeof(ActivityAttribute));
-            bool singleTop = intent.Flags.HasFlag(ActivityFlags.SingleTop) || attribute?.LaunchMode == LaunchMode.SingleTop;
+            // ClearTop: the activities above a running one of the type go, and it is made anew.
             var existing = Activities.LastOrDefault(a => a.GetType() == type && !a.IsFinishing);
             if (existing != null && intent.Flags.HasFlag(ActivityFlags.ClearTop))
             {
-                foreach (var above in Activities.Skip(Activities.IndexOf(existing) + 1).Reverse().ToList())
+                foreach (var above in Activities.Skip(Activities.IndexOf(existing)).Reverse().ToList())
                     Destroy(above);
-                if (!singleTop)
-                    Destroy(existing);
             }
             InBackground = false;
             var top = TopActivity;
-            if (singleTop && top != null && top == existing && !top.IsFinishing)
-            {
-                if (top.State == State.Resumed)
-                    top.PerformPause();
-                top.PerformNewIntent(intent);
-                Bring(top);
-                return;
-            }
             if (top != null && top.State == State.Resumed)
                 top.PerformPause();
             var activity = (Activity)Activator.CreateInstance(type);
@@ -192,7 +179,7 @@ namespace Stubs
         }
 
         /// <summary>The Home key: the top activity pauses and stops, the app is told its UI is hidden.</summary>
-        public static void Home()
+        public static void Home() => Looper.MainLooper.Run(() =>
         {
             var top = TopActivity;
             if (InBackground || top == null)
@@ -203,23 +190,23 @@ namespace Stubs
             if (top.State == State.Paused || top.State == State.Started)
                 top.PerformStop();
             Application?.OnTrimMemory(TrimMemory.UiHidden);
-        }
+        });
 
         /// <summary>Back to the app from the launcher: its top activity comes to the front.</summary>
-        public static void Resume()
+        public static void Resume() => Looper.MainLooper.Run(() =>
         {
             if (!InBackground)
                 return;
             InBackground = false;
             if (TopActivity != null && PendingRequest == null)
                 Bring(TopActivity);
-        }
+        });
 
         /// <summary>The dialog in front of the top activity, if any.</summary>
         public static Dialog TopDialog => Dialogs.LastOrDefault(d => d.OwnerActivity == null || d.OwnerActivity == TopActivity);
 
         /// <summary>The Back key: the other app in front cancels, else the dialog in front, a popup menu, or the top activity.</summary>
-        public static void Back()
+        public static void Back() => Looper.MainLooper.Run(() =>
         {
             if (InBackground)
                 return;
@@ -244,17 +231,17 @@ namespace Stubs
                 return;
             }
             TopActivity?.OnBackPressed();
-        }
+        });
 
         /// <summary>The action bar's up button, when the top activity shows one: OnOptionsItemSelected(Home).</summary>
-        public static bool Up()
+        public static bool Up() => Looper.MainLooper.Run(() =>
         {
             var top = TopActivity;
             if (InBackground || top == null || !HasUp(top))
                 return false;
             top.PerformOptionsItemSelected(new MenuItemImpl(0, Android.Resource.Id.Home, "Up"));
             return true;
-        }
+        });
 
         private static bool HasUp(Activity activity)
         {

@@ -47,8 +47,8 @@ namespace Stubs
             }
         }
 
-        private static readonly string[] requestActions = { MediaStore.ActionImageCapture, MediaStore.ActionVideoCapture, Intent.ActionGetContent, Intent.ActionOpenDocument };
-        private static readonly string[] recordActions = { Intent.ActionView, Intent.ActionSend, Intent.ActionSendMultiple };
+        private static readonly string[] requestActions = { MediaStore.ActionImageCapture, MediaStore.ActionVideoCapture, Intent.ActionGetContent };
+        private static readonly string[] recordActions = { Intent.ActionView, Intent.ActionSend };
 
         /// <summary>The other app in front of the app, waiting for an answer; null when none.</summary>
         public static AppRequest PendingRequest { get; private set; }
@@ -126,7 +126,7 @@ namespace Stubs
         }
 
         /// <summary>Answers the pending request with the host's files; an error text, or null when answered.</summary>
-        public static string Pick(params string[] files)
+        public static string Pick(params string[] files) => Looper.MainLooper.Run(() =>
         {
             var request = PendingRequest;
             if (request == null)
@@ -163,16 +163,16 @@ namespace Stubs
             }
             Answer(Result.Ok, data);
             return null;
-        }
+        });
 
         /// <summary>The other app closes without a result (Canceled).</summary>
-        public static string Cancel()
+        public static string Cancel() => Looper.MainLooper.Run(() =>
         {
             if (PendingRequest == null)
                 return "no app is waiting";
             Answer(Result.Canceled, null);
-            return null;
-        }
+            return (string)null;
+        });
 
         private static void Answer(Result result, Intent data)
         {

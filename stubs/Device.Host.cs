@@ -16,10 +16,13 @@ namespace Stubs
     {
         /// <summary>
         /// Starts the app in the assembly: its Application subclass made through the (IntPtr, JniHandleOwnership)
-        /// constructor, OnCreate, then the activity marked MainLauncher. Returns the first screen.
+        /// constructor, OnCreate, then the activity marked MainLauncher. Returns the first screen. The device's
+        /// storage is $HOME; the Firebase replacement's folder comes from GHOST_FIREBASE_DIR.
         /// </summary>
         public static string Start(Assembly app)
         {
+            // The app's own storage (SpecialFolder.Personal, $HOME/Documents here) exists on a device from the install on.
+            System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal, System.Environment.SpecialFolderOption.Create);
             Looper.MainLooper.Run(() =>
             {
                 var types = app.GetTypes();
@@ -50,13 +53,29 @@ namespace Stubs
             var parts = (line ?? "quit").Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0)
                 return "";
-            string output = null;
+            string output;
             int n = 0;
             bool numbered = parts.Length > 1 && int.TryParse(parts[1], out n);
+            if (parts[0] == "quit")
+                return null;
+            try
+            {
+                output = Do(parts, line, numbered, n);
+            }
+            catch (AggregateException e)
+            {
+                // An exception that escapes the app on the main thread (Android would crash the app).
+                output = "uncaught exception on the main thread: " + e.InnerException;
+            }
+            Settle();
+            return (output == null ? "" : output + "\n") + Screen();
+        }
+
+        private static string Do(string[] parts, string line, bool numbered, int n)
+        {
+            string output = null;
             switch (parts[0])
             {
-                case "quit":
-                    return null;
                 case "screen":
                     break;
                 case "tap":
@@ -70,10 +89,10 @@ namespace Stubs
                         output = "no view " + (parts.Length > 1 ? parts[1] : "given") + " to type into";
                     break;
                 case "back":
-                    Looper.MainLooper.Run(Back);
+                    Back();
                     break;
                 case "up":
-                    if (!Looper.MainLooper.Run(Up))
+                    if (!Up())
                         output = "no up button";
                     break;
                 case "wait":
@@ -84,10 +103,10 @@ namespace Stubs
                     break;
                 case "pick":
                     var files = parts.Skip(1).Select(f => System.IO.Path.GetFullPath(f)).ToArray();
-                    output = Looper.MainLooper.Run(() => Pick(files));
+                    output = Pick(files);
                     break;
                 case "cancel":
-                    output = Looper.MainLooper.Run(Cancel);
+                    output = Cancel();
                     break;
                 case "mic":
                     if (parts.Length < 2)
@@ -100,17 +119,17 @@ namespace Stubs
                     Online = parts[0] == "online";
                     break;
                 case "home":
-                    Looper.MainLooper.Run(Home);
+                    Home();
                     break;
                 case "resume":
-                    Looper.MainLooper.Run(Resume);
+                    Resume();
                     break;
                 case "notifications":
                     output = Looper.MainLooper.Run(() => Notifications.Count == 0 ? "no notifications"
                         : string.Join("\n", Notifications.Select((n, i) => (i + 1) + ". " + n.notification)));
                     break;
                 case "open":
-                    if (!numbered || !Looper.MainLooper.Run(() => Open(n)))
+                    if (!numbered || !Open(n))
                         output = "no notification " + (parts.Length > 1 ? parts[1] : "given");
                     break;
                 case "opened":
@@ -120,12 +139,11 @@ namespace Stubs
                     output = "unknown command: " + parts[0];
                     break;
             }
-            Settle();
-            return (output == null ? "" : output + "\n") + Screen();
+            return output;
         }
 
         /// <summary>Opens notification n (from 1) as a tap on it does: its content intent is sent; an auto-cancel one goes.</summary>
-        public static bool Open(int n)
+        public static bool Open(int n) => Looper.MainLooper.Run(() =>
         {
             if (n < 1 || n > Notifications.Count)
                 return false;
@@ -141,7 +159,7 @@ namespace Stubs
                 return false;
             }
             return true;
-        }
+        });
 
         /// <summary>
         /// What the device shows: the top activity's class and title, its views, the dialogs and popup menus
@@ -162,7 +180,8 @@ namespace Stubs
                     text.AppendLine("== other app: " + PendingRequest + " (answer with `pick FILE...` or `cancel`)");
                 else
                 {
-                    text.AppendLine("== " + top.GetType().Name + " \"" + TitleOf(top) + "\"" + (HasUp(top) ? " [up]" : ""));
+                    var below = Activities.Count > 1 ? " over " + string.Join(", ", Activities.Take(Activities.Count - 1).Reverse().Select(a => a.GetType().Name)) : "";
+                    text.AppendLine("== " + top.GetType().Name + " \"" + TitleOf(top) + "\"" + (HasUp(top) ? " [up]" : "") + below);
                     text.Append(Stubs.Screen.Tree(top.Window, 1));
                     foreach (var dialog in Dialogs.Where(d => d.OwnerActivity == null || d.OwnerActivity == top).ToList())
                     {

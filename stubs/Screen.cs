@@ -23,19 +23,22 @@ namespace Stubs
         /// <summary>Starts a new listing: the numbers start again at 1.</summary>
         public static void Clear() => Looper.MainLooper.Run(() => targets.Clear());
 
-        /// <summary>The visible tree under the view, one line a view, indented two spaces a level.</summary>
-        public static string Tree(View root, int depth = 0) => Looper.MainLooper.Run(() =>
+        /// <summary>
+        /// The visible tree under the view, one line a view, indented two spaces a level. With numbered false
+        /// (say, an activity under a dialog) no view gets a number.
+        /// </summary>
+        public static string Tree(View root, int depth = 0, bool numbered = true) => Looper.MainLooper.Run(() =>
         {
             var text = new StringBuilder();
-            Print(root, depth, true, text);
+            Print(root, depth, numbered, text);
             return text.ToString();
         });
 
         /// <summary>The window's content (an activity's or a dialog's), without the decor view itself.</summary>
-        public static string Tree(Window window, int depth = 0) => Looper.MainLooper.Run(() =>
+        public static string Tree(Window window, int depth = 0, bool numbered = true) => Looper.MainLooper.Run(() =>
         {
             var text = new StringBuilder();
-            PrintChildren(window.DecorView, depth, true, text);
+            PrintChildren(window.DecorView, depth, numbered, text);
             return text.ToString();
         });
 

@@ -11,7 +11,7 @@ namespace Ghost.Droid.Peers
 {
     /// <summary>
     /// One friend in the list: profile, ID, and either the pending invitation or the number of
-    /// messages received from that friend. Taps go to PeersActivity.
+    /// new messages from that friend. Taps go to PeersActivity.
     /// </summary>
     public class PeerItemView : LinearLayout
     {
@@ -67,7 +67,7 @@ namespace Ghost.Droid.Peers
         }
 
         /// <summary>
-        /// A RepeatTrigger payload refreshes only the received count.
+        /// A RepeatTrigger payload refreshes only the count of new messages.
         /// </summary>
         public void Update(Peer peer, Java.Lang.Object payload)
         {
@@ -92,7 +92,7 @@ namespace Ghost.Droid.Peers
 
             RowBroker broker = RowBrokerManager.GetInstance().Get(peer.PeerID);
             int count = broker == null ? 0 : broker.GetInBoundCompleted().Count;
-            stateView.Text = "Received : " + count;
+            stateView.Text = "New messages : " + count;
         }
     }
 }

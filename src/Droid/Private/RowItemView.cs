@@ -22,10 +22,6 @@ namespace Ghost.Droid.Private
         private TextView stateView;
         private TextView timerView;
         private TextView timeView;
-        /// <summary>
-        /// The last row this view sent a seen receipt for, so a rebind does not send it again.
-        /// </summary>
-        private string seenRowKey;
 
         /// <summary>
         /// CreateContentView is called here, before the subclass constructor body runs, so the
@@ -141,21 +137,26 @@ namespace Ghost.Droid.Private
             timerView.Visibility = ViewStates.Visible;
         }
 
+        /// <summary>
+        /// The row is marked Seen here too: a received row that is still Completed counts as new,
+        /// and only a Seen one may be removed by the friend (AloneSyn).
+        /// </summary>
         private void Seen(Row row)
         {
-            if (row.Flow != Row.FlowEnum.InBound || row.State != Row.StateEnum.Completed || row.RowKey == seenRowKey)
+            if (row.Flow != Row.FlowEnum.InBound || row.State != Row.StateEnum.Completed)
             {
                 return;
             }
 
             RowBroker broker = RowBrokerManager.GetInstance().Get(row.Peer);
-            if (broker == null)
+            if (broker == null || !broker.Writable())
             {
                 return;
             }
 
-            seenRowKey = row.RowKey;
             broker.Seen(row.RowKey);
+            row.State = Row.StateEnum.Seen;
+            row.Flush();
         }
 
         protected Row GetCurrentRow()

@@ -19,8 +19,6 @@ namespace Android.App
             set => title = value;
         }
 
-        public string Subtitle { get; set; }
-
         public bool IsShowing { get; private set; } = true;
 
         /// <summary>The Home button acts as up (the host's `up`).</summary>
@@ -34,11 +32,7 @@ namespace Android.App
 
         public void SetDisplayShowHomeEnabled(bool showHome) { }
 
-        public void SetDisplayShowTitleEnabled(bool showTitle) { }
-
         public void SetHomeAsUpIndicator(int resId) { }
-
-        public void SetHomeAsUpIndicator(Drawable indicator) { }
 
         public void SetBackgroundDrawable(Drawable drawable) { }
     }

@@ -70,7 +70,6 @@ namespace Android.App
 
         public void AddContentView(View view, ViewGroup.LayoutParams layoutParams) => Window.AddContentView(view, layoutParams);
 
-        public T FindViewById<T>(int id) where T : View => Window.FindViewById<T>(id);
 
         public void RunOnUiThread(Action action)
         {
@@ -80,13 +79,9 @@ namespace Android.App
                 Looper.MainLooper.Enqueue(action, 0, this);
         }
 
-        public void RunOnUiThread(Java.Lang.IRunnable runnable) => RunOnUiThread(runnable.Run);
-
         public override void StartActivity(Intent intent) => Stubs.Device.StartActivity(this, intent, -1);
 
         public virtual void StartActivityForResult(Intent intent, int requestCode) => Stubs.Device.StartActivity(this, intent, requestCode);
-
-        public void StartActivityForResult(Type type, int requestCode) => StartActivityForResult(new Intent(this, type), requestCode);
 
         public void SetResult(Result resultCode) => SetResult(resultCode, null);
 
@@ -120,8 +115,6 @@ namespace Android.App
 
         protected virtual void OnDestroy() => Application?.Dispatch(c => c.OnActivityDestroyed(this));
 
-        protected virtual void OnNewIntent(Intent intent) { }
-
         protected virtual void OnActivityResult(int requestCode, [Android.Runtime.GeneratedEnum] Result resultCode, Intent data) { }
 
         public virtual void OnBackPressed() => Finish();
@@ -129,10 +122,6 @@ namespace Android.App
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
 
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [Android.Runtime.GeneratedEnum] Permission[] grantResults) { }
-
-        public virtual void OnLowMemory() { }
-
-        public virtual void OnTrimMemory([Android.Runtime.GeneratedEnum] TrimMemory level) { }
 
         // The device drives the lifecycle through these.
         internal void PerformCreate()
@@ -178,8 +167,6 @@ namespace Android.App
             State = LifeState.Destroyed;
             OnDestroy();
         }
-
-        internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);
 
         internal void PerformPermissionsResult(int requestCode, string[] permissions, Permission[] results) => OnRequestPermissionsResult(requestCode, permissions, results);
 

@@ -32,9 +32,6 @@ namespace Android.App
 
         protected Application(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(new ContextImpl()) { }
 
-        /// <summary>The application's context (Xamarin's Application.Context).</summary>
-        public static Context Context => Stubs.Device.Application;
-
         public override Context ApplicationContext => this;
 
         public virtual void OnCreate() { }
@@ -46,8 +43,6 @@ namespace Android.App
         public virtual void OnTrimMemory(Android.Content.TrimMemory level) { }
 
         public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => callbacks.Add(callback);
-
-        public void UnregisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => callbacks.Remove(callback);
 
         internal void Dispatch(Action<IActivityLifecycleCallbacks> call)
         {

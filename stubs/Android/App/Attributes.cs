@@ -23,30 +23,12 @@ namespace Android.App
 
         public string Icon { get; set; }
 
-        public string Name { get; set; }
-
         public ConfigChanges ConfigurationChanges { get; set; }
-
-        public LaunchMode LaunchMode { get; set; }
-
-        public ScreenOrientation ScreenOrientation { get; set; }
-
-        public bool NoHistory { get; set; }
-
-        public bool Exported { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
     public sealed partial class ApplicationAttribute : Attribute
     {
-        public string Label { get; set; }
-
-        public string Icon { get; set; }
-
-        public string Theme { get; set; }
-
         public bool LargeHeap { get; set; }
-
-        public bool AllowBackup { get; set; }
     }
 }

@@ -8,10 +8,6 @@ namespace Android.App
     [Flags]
     public enum PendingIntentFlags
     {
-        Immutable = 0x4000000,
-        UpdateCurrent = 0x8000000,
-        CancelCurrent = 0x10000000,
-        NoCreate = 0x20000000,
         OneShot = 0x40000000,
     }
 
@@ -70,18 +66,11 @@ namespace Android.App
 
         public static NotificationManager FromContext(Context context) => Instance;
 
-        public void Notify(int id, Notification notification) => Notify(null, id, notification);
-
-        public void Notify(string tag, int id, Notification notification)
+        /// <summary>Posts the notification, in place of one posted with the same id.</summary>
+        public void Notify(int id, Notification notification)
         {
-            Cancel(tag, id);
-            Stubs.Device.Notifications.Add((tag, id, notification));
+            Stubs.Device.Notifications.RemoveAll(n => n.id == id);
+            Stubs.Device.Notifications.Add((id, notification));
         }
-
-        public void Cancel(int id) => Cancel(null, id);
-
-        public void Cancel(string tag, int id) => Stubs.Device.Notifications.RemoveAll(n => n.tag == tag && n.id == id);
-
-        public void CancelAll() => Stubs.Device.Notifications.Clear();
     }
 }

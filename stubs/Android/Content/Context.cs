@@ -17,23 +17,12 @@ namespace Android.Content
         Complete = 80,
     }
 
-    [Flags]
-    public enum FileCreationMode
-    {
-        Private = 0,
-        Append = 0x8000,
-    }
-
     public abstract partial class Context : Java.Lang.Object
     {
-        public const string ActivityService = "activity";
-        public const string AudioService = "audio";
         public const string ClipboardService = "clipboard";
         public const string ConnectivityService = "connectivity";
         public const string InputMethodService = "input_method";
-        public const string LayoutInflaterService = "layout_inflater";
         public const string NotificationService = "notification";
-        public const string VibratorService = "vibrator";
         public const string WindowService = "window";
 
         private ContentResolver contentResolver;
@@ -56,13 +45,9 @@ namespace Android.Content
 
         public virtual void StartActivity(Intent intent) => Stubs.Device.StartActivity(this, intent, -1);
 
-        public void StartActivity(Type type) => StartActivity(new Intent(this, type));
-
         public virtual Permission CheckSelfPermission(string permission) => Stubs.Device.IsGranted(permission) ? Permission.Granted : Permission.Denied;
 
         public Android.Graphics.Drawables.Drawable GetDrawable(int id) => Resources.GetDrawable(id);
-
-        public string GetString(int resId) => Resources.GetString(resId);
 
         public TypedArray ObtainStyledAttributes(int[] attrs) => Theme.ObtainStyledAttributes(attrs);
     }

@@ -17,31 +17,14 @@ namespace Android.Content
         void OnDismiss(IDialogInterface dialog);
     }
 
-    public partial interface IDialogInterfaceOnCancelListener
-    {
-        void OnCancel(IDialogInterface dialog);
-    }
-
-    public partial interface IDialogInterfaceOnShowListener
-    {
-        void OnShow(IDialogInterface dialog);
-    }
-
     public partial interface IDialogInterfaceOnKeyListener
     {
         bool OnKey(IDialogInterface dialog, [GeneratedEnum] Keycode keyCode, KeyEvent e);
     }
 
-    public partial interface IDialogInterfaceOnClickListener
-    {
-        void OnClick(IDialogInterface dialog, int which);
-    }
-
     public static partial class DialogInterface
     {
         public const int ButtonPositive = -1;
-        public const int ButtonNegative = -2;
-        public const int ButtonNeutral = -3;
     }
 
     public partial class DialogClickEventArgs : EventArgs

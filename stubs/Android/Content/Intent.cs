@@ -10,14 +10,8 @@ namespace Android.Content
     public enum ActivityFlags
     {
         GrantReadUriPermission = 0x1,
-        GrantWriteUriPermission = 0x2,
-        ClearTask = 0x8000,
-        ReorderToFront = 0x20000,
-        NoAnimation = 0x10000,
         ClearTop = 0x4000000,
         NewTask = 0x10000000,
-        SingleTop = 0x20000000,
-        NoHistory = 0x40000000,
     }
 
     public partial class ComponentName : Java.Lang.Object
@@ -50,21 +44,16 @@ namespace Android.Content
         public const string ActionMain = "android.intent.action.MAIN";
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionSend = "android.intent.action.SEND";
-        public const string ActionSendMultiple = "android.intent.action.SEND_MULTIPLE";
         public const string ActionGetContent = "android.intent.action.GET_CONTENT";
-        public const string ActionOpenDocument = "android.intent.action.OPEN_DOCUMENT";
-        public const string ActionPick = "android.intent.action.PICK";
         public const string ActionChooser = "android.intent.action.CHOOSER";
         public const string CategoryOpenable = "android.intent.category.OPENABLE";
         public const string CategoryLauncher = "android.intent.category.LAUNCHER";
-        public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string ExtraAllowMultiple = "android.intent.extra.ALLOW_MULTIPLE";
         public const string ExtraText = "android.intent.extra.TEXT";
         public const string ExtraSubject = "android.intent.extra.SUBJECT";
         public const string ExtraStream = "android.intent.extra.STREAM";
         public const string ExtraTitle = "android.intent.extra.TITLE";
         public const string ExtraIntent = "android.intent.extra.INTENT";
-        public const string ExtraMimeTypes = "android.intent.extra.MIME_TYPES";
 
         private Bundle extras;
         private readonly List<string> categories = new List<string>();
@@ -74,12 +63,6 @@ namespace Android.Content
         public Intent(string action)
         {
             Action = action;
-        }
-
-        public Intent(string action, Android.Net.Uri uri)
-        {
-            Action = action;
-            Data = uri;
         }
 
         public Intent(Context packageContext, Type type)
@@ -112,8 +95,6 @@ namespace Android.Content
 
         public ClipData ClipData { get; set; }
 
-        public ICollection<string> Categories => categories;
-
         /// <summary>A copy of the extras, or null when there are none.</summary>
         public Bundle Extras => extras == null ? null : new Bundle(extras);
 
@@ -144,19 +125,11 @@ namespace Android.Content
             return this;
         }
 
-        public Intent SetClass(Context packageContext, Type type)
-        {
-            Component = new ComponentName(packageContext, type) { Type = type };
-            return this;
-        }
-
         public Intent AddCategory(string category)
         {
             categories.Add(category);
             return this;
         }
-
-        public bool HasCategory(string category) => categories.Contains(category);
 
         public Intent AddFlags(ActivityFlags flags)
         {
@@ -180,23 +153,7 @@ namespace Android.Content
 
         public Intent PutExtra(string name, bool value) => Put(name, value);
 
-        public Intent PutExtra(string name, int value) => Put(name, value);
-
-        public Intent PutExtra(string name, long value) => Put(name, value);
-
-        public Intent PutExtra(string name, string[] value) => Put(name, value);
-
         public Intent PutExtra(string name, IParcelable value) => Put(name, value);
-
-        public Intent PutExtra(string name, Bundle value) => Put(name, value);
-
-        public Intent PutExtras(Bundle bundle)
-        {
-            (extras ??= new Bundle()).PutAll(bundle);
-            return this;
-        }
-
-        public bool HasExtra(string name) => extras != null && extras.ContainsKey(name);
 
         private T Get<T>(string name, T defaultValue) => extras != null && extras.values.TryGetValue(name, out var value) && value is T t ? t : defaultValue;
 
@@ -204,15 +161,7 @@ namespace Android.Content
 
         public bool GetBooleanExtra(string name, bool defaultValue) => Get(name, defaultValue);
 
-        public int GetIntExtra(string name, int defaultValue) => Get(name, defaultValue);
-
-        public long GetLongExtra(string name, long defaultValue) => Get(name, defaultValue);
-
-        public string[] GetStringArrayExtra(string name) => Get<string[]>(name, null);
-
         public Java.Lang.Object GetParcelableExtra(string name) => Get<object>(name, null) as Java.Lang.Object;
-
-        public Bundle GetBundleExtra(string name) => Get<Bundle>(name, null);
 
         /// <summary>The activity that handles this intent: the named one, or the device app for its action.</summary>
         public ComponentName ResolveActivity(Android.Content.PM.PackageManager packageManager) => Stubs.Device.Resolve(this);

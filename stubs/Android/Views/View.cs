@@ -26,11 +26,11 @@ namespace Android.Views
 
         public Context Context { get; }
 
-        public virtual int Id { get; set; } = -1;
+        public int Id { get; set; } = -1;
 
         public static int GenerateViewId() => System.Threading.Interlocked.Increment(ref lastId);
 
-        public virtual ViewStates Visibility { get; set; }
+        public ViewStates Visibility { get; set; }
 
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
 
@@ -41,8 +41,6 @@ namespace Android.Views
         public bool Enabled { get; set; } = true;
 
         public bool Clickable { get; set; }
-
-        public bool LongClickable { get; set; }
 
         public bool Focusable { get; set; }
 
@@ -75,19 +73,11 @@ namespace Android.Views
 
         public Drawable Background { get; set; }
 
-        public Color? BackgroundColor { get; private set; }
-
-        public void SetBackgroundColor(Color color)
-        {
-            BackgroundColor = color;
-            BackgroundResource = 0;
-            Background = null;
-        }
+        public void SetBackgroundColor(Color color) => SetBackgroundDrawable(new ColorDrawable(color));
 
         public void SetBackgroundResource(int resid)
         {
             BackgroundResource = resid;
-            BackgroundColor = null;
             Background = null;
         }
 
@@ -95,7 +85,6 @@ namespace Android.Views
         {
             Background = background;
             BackgroundResource = 0;
-            BackgroundColor = null;
         }
 
         // Nothing is laid out: a view's size is the fixed size its layout parameters ask for, else 0.
@@ -117,7 +106,7 @@ namespace Android.Views
 
         public Android.OS.IBinder WindowToken => null;
 
-        public bool RequestFocus() => Focusable || this is Android.Widget.EditText;
+        public bool RequestFocus() => Focusable;
 
         public virtual T FindViewById<T>(int id) where T : View => Id == id ? this as T : null;
 

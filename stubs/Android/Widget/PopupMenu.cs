@@ -43,7 +43,7 @@ namespace Android.Widget
         }
 
         /// <summary>A tap on an item: the listener hears it and the menu closes.</summary>
-        public void Tap(IMenuItem item)
+        internal void Tap(IMenuItem item)
         {
             listener?.OnMenuItemClick(item);
             Dismiss();

@@ -54,7 +54,7 @@ namespace Android.Widget
         }
 
         /// <summary>A user drags the thumb to the value: start tracking, the progress change, stop tracking.</summary>
-        public void Drag(int value)
+        internal void Drag(int value)
         {
             listener?.OnStartTrackingTouch(this);
             ChangeProgress(value, true);

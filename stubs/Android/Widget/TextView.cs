@@ -144,7 +144,7 @@ namespace Android.Widget
         /// Types the text as a keyboard does, one keystroke a character; existing text is selected first, so
         /// the first keystroke replaces it (empty text just deletes it).
         /// </summary>
-        public void Type(string value)
+        internal void Type(string value)
         {
             if (Text.Length > 0)
             {

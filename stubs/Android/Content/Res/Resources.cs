@@ -1,5 +1,5 @@
 // Stand-in for Android.Content.Res: Resources (display metrics, configuration, drawables and
-// strings of the app's Resource class), the theme and TypedArray. Portrait 1080 x 1920, density 3.
+// the app's Resource class), the theme and TypedArray. Portrait 1080 x 1920, density 3.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,8 +31,6 @@ namespace Android.Content.Res
         public Android.Util.DisplayMetrics DisplayMetrics => new Android.Util.DisplayMetrics();
 
         public Android.Graphics.Drawables.Drawable GetDrawable(int id) => ResourceName("Drawable", id) != null ? new Android.Graphics.Drawables.Drawable() : throw new NotFoundException("Drawable resource ID #0x" + id.ToString("x"));
-
-        public string GetString(int id) => ResourceName("String", id) ?? throw new NotFoundException("String resource ID #0x" + id.ToString("x"));
 
         public Theme NewTheme() => new Theme(this);
 
@@ -102,10 +100,6 @@ namespace Android.Content.Res
             this.dimensions = dimensions;
         }
 
-        public int Length() => dimensions.Count;
-
         public int GetDimensionPixelSize(int index, int defValue) => dimensions[index] ?? defValue;
-
-        public void Recycle() { }
     }
 }

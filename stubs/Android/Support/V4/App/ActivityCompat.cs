@@ -11,17 +11,11 @@ namespace Android.Support.V4.App
 
     public static partial class NotificationCompat
     {
-        public const int PriorityDefault = 0;
-        public const int PriorityHigh = 1;
-        public const int DefaultAll = -1;
-
         public partial class Builder : Java.Lang.Object
         {
             private readonly Notification notification = new Notification();
 
             public Builder(Context context) { }
-
-            public Builder(Context context, string channelId) { }
 
             public Builder SetSmallIcon(int icon)
             {
@@ -52,10 +46,6 @@ namespace Android.Support.V4.App
                 notification.ContentIntent = intent;
                 return this;
             }
-
-            public Builder SetPriority(int priority) => this;
-
-            public Builder SetDefaults(int defaults) => this;
 
             public Notification Build() => notification;
         }

@@ -9,8 +9,6 @@ namespace Android.Support.V4.App
 {
     public partial class Fragment : Java.Lang.Object
     {
-        private bool created;
-
         public Fragment() { }
 
         public FragmentActivity Activity { get; internal set; }
@@ -19,27 +17,14 @@ namespace Android.Support.V4.App
 
         public Android.Views.View View { get; private set; }
 
-        public Bundle Arguments { get; set; }
-
-        public bool IsAdded => Activity != null;
-
         public virtual bool UserVisibleHint { get; set; } = true;
-
-        public virtual void OnCreate(Bundle savedInstanceState) { }
 
         public virtual Android.Views.View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
 
         public virtual void OnDestroyView() { }
 
-        public virtual void OnDestroy() { }
-
         internal Android.Views.View PerformCreateView(ViewGroup container)
         {
-            if (!created)
-            {
-                created = true;
-                OnCreate(null);
-            }
             View = OnCreateView(LayoutInflater.From(Activity), container, null);
             return View;
         }
@@ -51,9 +36,6 @@ namespace Android.Support.V4.App
                 OnDestroyView();
                 View = null;
             }
-            if (created)
-                OnDestroy();
-            created = false;
             Activity = null;
         }
     }
@@ -67,8 +49,6 @@ namespace Android.Support.V4.App
         {
             this.activity = activity;
         }
-
-        public IList<Fragment> Fragments => fragments.AsReadOnly();
 
         internal void Add(Fragment fragment)
         {

@@ -1,5 +1,5 @@
 // Stand-in for Android.Support.V4.View.ViewPager and PagerAdapter: shows one page, the current one, which it
-// asks of its adapter (StartUpdate, DestroyItem of the old page, InstantiateItem, SetPrimaryItem,
+// asks of its adapter (StartUpdate, InstantiateItem, SetPrimaryItem, DestroyItem of the old page,
 // FinishUpdate); a swipe changes CurrentItem. The first layout happens on the main loop after the adapter is set.
 using System.Collections.Generic;
 using Android.Content;
@@ -78,22 +78,22 @@ namespace Android.Support.V4.View
 
         private void Populate()
         {
-            if (adapter == null)
+            if (adapter == null || adapter.Count == 0)
             {
                 return;
             }
             adapter.StartUpdate(this);
-            if (page != null && pagePosition != current)
-            {
-                adapter.DestroyItem(this, pagePosition, page);
-                page = null;
-            }
-            if (page == null && current < adapter.Count)
+            var old = page;
+            if (page == null || pagePosition != current)
             {
                 page = adapter.InstantiateItem(this, current);
-                pagePosition = current;
             }
             adapter.SetPrimaryItem(this, current, page);
+            if (old != null && old != page)
+            {
+                adapter.DestroyItem(this, pagePosition, old);
+            }
+            pagePosition = current;
             adapter.FinishUpdate(this);
             foreach (var l in listeners.ToArray())
             {
