@@ -182,11 +182,13 @@ namespace Stubs
                 {
                     var below = Activities.Count > 1 ? " over " + string.Join(", ", Activities.Take(Activities.Count - 1).Reverse().Select(a => a.GetType().Name)) : "";
                     text.AppendLine("== " + top.GetType().Name + " \"" + TitleOf(top) + "\"" + (HasUp(top) ? " [up]" : "") + below);
-                    text.Append(Stubs.Screen.Tree(top.Window, 1));
-                    foreach (var dialog in Dialogs.Where(d => d.OwnerActivity == null || d.OwnerActivity == top).ToList())
+                    // Only the topmost window takes touches: a shown dialog covers the activity and the dialogs below it.
+                    var shown = Dialogs.Where(d => d.OwnerActivity == null || d.OwnerActivity == top).ToList();
+                    text.Append(Stubs.Screen.Tree(top.Window, 1, shown.Count == 0));
+                    foreach (var dialog in shown)
                     {
                         text.AppendLine("-- dialog " + dialog.GetType().Name);
-                        text.Append(Stubs.Screen.Tree(dialog.Window, 1));
+                        text.Append(Stubs.Screen.Tree(dialog.Window, 1, dialog == shown[shown.Count - 1]));
                     }
                     Android.Widget.PopupMenu[] popups;
                     lock (Popups)
