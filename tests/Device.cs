@@ -10,7 +10,7 @@ namespace Ghost.Tests
     /// One device: the host example in a child process with its own HOME, talking to the other devices of the same
     /// test through a shared Firebase replacement folder. Commands are typed as a user would; each returns the screen.
     /// </summary>
-    public sealed class Device : IDisposable
+    public sealed partial class Device : IDisposable
     {
         private readonly Process process;
         public readonly string Home;
@@ -68,6 +68,38 @@ namespace Ghost.Tests
         }
 
         public string Tap(string pattern) => Do("tap " + Number(pattern));
+
+        /// <summary>First start: Start, then the ID dialog closed; returns the new ID on the main screen.</summary>
+        public string CreateID()
+        {
+            Tap("start_button");
+            var id = Regex.Match(WaitFor("CREATED ID"), "TextView \"([A-Z0-9]{6})\"").Groups[1].Value;
+            Tap("close_button");
+            WaitFor("== PeersActivity");
+            return id;
+        }
+
+        /// <summary>Two new devices on one store, each with its ID; B invited A and A accepted.</summary>
+        public static (Device a, string idA, Device b, string idB) Connected()
+        {
+            var store = NewStore();
+            var a = new Device(store);
+            var b = new Device(store);
+            var idA = a.CreateID();
+            var idB = b.CreateID();
+            b.Invite(idA);
+            a.WaitFor("YesNoDialog");
+            a.Tap("\"Yes\"");
+            b.WaitFor("accepted the invitation");
+            b.Tap("\"OK\"");
+            return (a, idA, b, idB);
+        }
+
+        public string Invite(string id)
+        {
+            Tap("@add");
+            return Do("type " + Number("EditText") + " " + id);
+        }
 
         private string Read()
         {

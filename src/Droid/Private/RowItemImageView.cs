@@ -19,14 +19,14 @@ namespace Ghost.Droid.Private
     {
         private FrameLayout mainLayout;
         private FileView fileView;
-        private GlideView glideView;
+        protected GlideView glideView;
         private CustomProgressView progressView;
         /// <summary>
         /// Opening is delegated to the owner through this callback with the row key and flow. It
         /// does nothing when the callback is null.
         /// </summary>
         private readonly Action<string, Row.FlowEnum> openEvent;
-        private readonly RowItemResolutionType type;
+        protected readonly RowItemResolutionType type;
 
         public RowItemImageView(Context context, Row.FlowEnum flow, RowItemResolutionType type, Action<string, Row.FlowEnum> openEvent) : base(context, flow)
         {
@@ -68,7 +68,7 @@ namespace Ghost.Droid.Private
             return fileView;
         }
 
-        private GlideView CreateGlidView()
+        protected virtual GlideView CreateGlidView()
         {
             // No overlay resource is passed, so this GlideView has no overlay child.
             glideView = new GlideView(Context, type);
