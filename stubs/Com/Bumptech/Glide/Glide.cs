@@ -44,18 +44,8 @@ namespace Com.Bumptech.Glide
 
         public void ClearMemory() => TrimToSize(0);
 
-        /// <summary>Background and worse levels empty the cache; UI hidden and running critical halve it, as Glide does.</summary>
-        public void TrimMemory(int level)
-        {
-            if (level >= 40)
-            {
-                ClearMemory();
-            }
-            else if (level >= 20 || level == 15)
-            {
-                TrimToSize(MaxCacheBytes / 2);
-            }
-        }
+        /// <summary>Any trim level empties the memory cache, as ClearMemory does.</summary>
+        public void TrimMemory(int level) => ClearMemory();
 
         private void TrimToSize(long size)
         {
