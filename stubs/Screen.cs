@@ -96,22 +96,6 @@ namespace Stubs
             return false;
         });
 
-        /// <summary>A pinch on view n: two fingers go from 100 pixels apart to 100 x factor apart (factor 2 zooms in).</summary>
-        public static bool Pinch(int n, float factor) => Looper.MainLooper.Run(() =>
-        {
-            var view = Find(n);
-            if (view == null || !view.Enabled)
-            {
-                return false;
-            }
-            view.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.Down, 0, 0));
-            view.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.PointerDown, 0, 0, 100, 0));
-            view.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.Move, 0, 0, 100 * factor, 0));
-            view.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.PointerUp, 0, 0, 100 * factor, 0));
-            view.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.Cancel, 0, 0));
-            return true;
-        });
-
         private static bool Act(int n, bool hold)
         {
             if (n < 1 || n > targets.Count)

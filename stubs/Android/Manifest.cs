@@ -5,11 +5,8 @@ namespace Android
     {
         public partial class Permission
         {
-            public const string Camera = "android.permission.CAMERA";
-            public const string Internet = "android.permission.INTERNET";
             public const string ReadExternalStorage = "android.permission.READ_EXTERNAL_STORAGE";
             public const string RecordAudio = "android.permission.RECORD_AUDIO";
-            public const string WriteExternalStorage = "android.permission.WRITE_EXTERNAL_STORAGE";
         }
     }
 }

@@ -33,8 +33,6 @@ namespace Android.App
 
         public void SetContentView(View view) => Window.SetContentView(view);
 
-        public void SetCancelable(bool flag) => Cancelable = flag;
-
         public void SetCanceledOnTouchOutside(bool cancel)
         {
             if (cancel)

@@ -36,11 +36,6 @@ namespace Android.Content
             return new ClipData(label, new[] { "text/plain" }, new Item(text));
         }
 
-        public static ClipData NewRawUri(string label, Android.Net.Uri uri)
-        {
-            return new ClipData(label, new[] { "text/uri-list" }, new Item(uri));
-        }
-
         public partial class Item : Java.Lang.Object
         {
             public Item(string text)

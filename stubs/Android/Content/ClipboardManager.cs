@@ -10,6 +10,5 @@ namespace Android.Content
             set => Stubs.Device.Clipboard = value;
         }
 
-        public bool HasPrimaryClip => Stubs.Device.Clipboard != null;
     }
 }

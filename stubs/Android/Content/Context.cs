@@ -71,10 +71,5 @@ namespace Android.Content
         protected ContextWrapper(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) { }
 
         public Context BaseContext => baseContext ??= new ContextImpl();
-
-        protected virtual void AttachBaseContext(Context context)
-        {
-            baseContext = context;
-        }
     }
 }

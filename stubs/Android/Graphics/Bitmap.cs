@@ -22,10 +22,6 @@ namespace Android.Graphics
 
         public int ByteCount => Width * Height * 4;
 
-        public bool IsRecycled => Native == null;
-
-        public bool IsMutable => false;
-
         public void Recycle()
         {
             Native?.Dispose();
@@ -100,9 +96,6 @@ namespace Android.Graphics
             {
             }
 
-            public static readonly Config Argb8888 = new Config();
-
-            public static readonly Config Rgb565 = new Config();
         }
     }
 }

@@ -81,8 +81,6 @@ namespace Android.Graphics
 
             public int InSampleSize { get; set; }
 
-            public Bitmap.Config InPreferredConfig { get; set; }
-
             public int OutWidth { get; set; }
 
             public int OutHeight { get; set; }

@@ -24,13 +24,9 @@ namespace Android.Graphics
 
         public byte A => (byte)(argb >> 24);
 
-        public byte R => (byte)(argb >> 16);
-
         public byte G => (byte)(argb >> 8);
 
         public byte B => (byte)argb;
-
-        public int ToArgb() => argb;
 
         public static Color Transparent => new Color(0);
 

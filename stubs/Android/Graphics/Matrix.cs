@@ -23,12 +23,6 @@ namespace Android.Graphics
             return true;
         }
 
-        public bool PostRotate(float degrees)
-        {
-            Native = Native.PostConcat(SKMatrix.CreateRotationDegrees(degrees));
-            return true;
-        }
-
         /// <summary>The matrix that turns a picture upright for its EXIF orientation (1 to 8), as camera apps do.</summary>
         internal static Matrix ForExifOrientation(int orientation)
         {

@@ -18,13 +18,7 @@ namespace Android.Graphics
 
         public static readonly Typeface Default = new Typeface(TypefaceStyle.Normal);
 
-        public static readonly Typeface DefaultBold = new Typeface(TypefaceStyle.Bold);
-
         public TypefaceStyle Style { get; }
-
-        public bool IsBold => (Style & TypefaceStyle.Bold) != 0;
-
-        public bool IsItalic => (Style & TypefaceStyle.Italic) != 0;
 
         public static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(style);
     }

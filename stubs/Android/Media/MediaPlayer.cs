@@ -46,8 +46,6 @@ namespace Android.Media
             new Handler(Looper.MainLooper).Post(() => preparedListener?.OnPrepared(this));
         }
 
-        public void PrepareAsync() => Prepare();
-
         public int Duration => prepared ? duration : -1;
 
         public int CurrentPosition

@@ -71,8 +71,6 @@ namespace Android.Net
 
         public string Path => Decode(encodedPath);
 
-        public string EncodedPath => encodedPath;
-
         public string Query => Decode(query);
 
         public IList<string> PathSegments

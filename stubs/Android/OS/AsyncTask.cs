@@ -18,8 +18,6 @@ namespace Android.OS
 
         public AsyncTaskStatus Status { get; private set; } = AsyncTaskStatus.Pending;
 
-        public bool IsCancelled => cancelled;
-
         protected abstract Java.Lang.Object DoInBackground(params Java.Lang.Object[] @params);
 
         protected virtual void OnPreExecute() { }

@@ -25,8 +25,6 @@ namespace Android.OS
 
         public static Looper MainLooper => main.Value;
 
-        public static Looper MyLooper() => main.IsValueCreated && main.Value.IsCurrentThread ? main.Value : null;
-
 
         public bool IsCurrentThread => System.Threading.Thread.CurrentThread == thread;
 

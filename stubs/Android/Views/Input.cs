@@ -34,8 +34,6 @@ namespace Android.Views
 
         public MotionEventActions Action { get; private set; }
 
-        public MotionEventActions ActionMasked => Action;
-
         public long DownTime { get; private set; }
 
         public long EventTime { get; private set; }

@@ -92,8 +92,6 @@ namespace Android.Views
 
         public int Height => LayoutParameters != null && LayoutParameters.Height > 0 ? LayoutParameters.Height : 0;
 
-        public int MeasuredWidth => Width;
-
         public int MeasuredHeight => Height;
 
         public void Measure(int widthMeasureSpec, int heightMeasureSpec) { }
@@ -117,14 +115,8 @@ namespace Android.Views
 
         public event EventHandler<TouchEventArgs> Touch;
 
-        public void SetOnClickListener(IOnClickListener l) => clickListener = l;
-
-        public void SetOnLongClickListener(IOnLongClickListener l) => longClickListener = l;
-
         /// <summary>Whether a tap or a hold does something here (a handler or listener is set).</summary>
         public bool HasClickHandlers => Click != null || clickListener != null || LongClick != null || longClickListener != null || Touch != null;
-
-        public bool HasLongClickHandlers => LongClick != null || longClickListener != null;
 
         public virtual bool PerformClick()
         {

@@ -13,12 +13,6 @@ namespace Android.Views
 
         internal IReadOnlyList<View> Children => children;
 
-        public int ChildCount => children.Count;
-
-        public View GetChildAt(int index) => index >= 0 && index < children.Count ? children[index] : null;
-
-        public int IndexOfChild(View child) => children.IndexOf(child);
-
         public void AddView(View child) => AddView(child, -1, null);
 
         public void AddView(View child, int index) => AddView(child, index, null);
@@ -77,7 +71,6 @@ namespace Android.Views
         public partial class LayoutParams : Java.Lang.Object
         {
             public const int MatchParent = -1;
-            public const int FillParent = -1;
             public const int WrapContent = -2;
 
             public LayoutParams(int width, int height)

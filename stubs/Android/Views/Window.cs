@@ -53,8 +53,6 @@ namespace Android.Views
 
         public void AddFlags(WindowManagerFlags flags) => Flags |= flags;
 
-        public void ClearFlags(WindowManagerFlags flags) => Flags &= ~flags;
-
         public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) => Flags = (Flags & ~mask) | (flags & mask);
 
         public bool RequestFeature(WindowFeatures featureId) => true;
@@ -92,7 +90,6 @@ namespace Android.Views
 
     public partial class Display : Java.Lang.Object
     {
-        public void GetMetrics(DisplayMetrics outMetrics) => outMetrics.SetTo(new DisplayMetrics());
 
         public void GetRealMetrics(DisplayMetrics outMetrics) => outMetrics.SetTo(new DisplayMetrics());
     }

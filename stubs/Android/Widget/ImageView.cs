@@ -41,8 +41,6 @@ namespace Android.Widget
 
         private ScaleType scaleType = ScaleType.FitCenter;
 
-        public ScaleType GetScaleType() => scaleType;
-
         public void SetScaleType(ScaleType scaleType) => this.scaleType = scaleType;
 
         public enum ScaleType { Matrix, FitXy, FitStart, FitCenter, FitEnd, Center, CenterCrop, CenterInside }

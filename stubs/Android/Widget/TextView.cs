@@ -74,11 +74,7 @@ namespace Android.Widget
 
         public void SetFilters(IInputFilter[] filters) => this.filters = filters ?? new IInputFilter[0];
 
-        public IInputFilter[] GetFilters() => filters;
-
         public void AddTextChangedListener(ITextWatcher watcher) => watchers.Add(watcher);
-
-        public void RemoveTextChangedListener(ITextWatcher watcher) => watchers.Remove(watcher);
 
         /// <summary>
         /// Replaces text[start, end) with the given text: the filters may change or drop it, then the watchers

@@ -76,8 +76,6 @@ namespace Android.Widget
 
         public int CurrentPosition => player == null ? 0 : player.CurrentPosition;
 
-        public bool CanPause() => true;
-
         public bool CanSeekBackward() => true;
 
         public bool CanSeekForward() => true;

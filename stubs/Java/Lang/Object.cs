@@ -13,8 +13,6 @@ namespace Java.Lang
 
         public Object(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : this() { }
 
-        public IntPtr Handle => IntPtr.Zero;
-
         public static Object Wrap(object value) => value == null ? null : value as Object ?? new Object { Value = value };
 
         public static object Unwrap(Object value) => value?.Value;

@@ -100,7 +100,6 @@ namespace Com.Bumptech.Glide
 
         public RequestBuilder Load(string path) => Load(Android.Net.Uri.Parse("file://" + path));
 
-        public RequestBuilder AsBitmap() => new RequestBuilder(context, null, true);
     }
 
     public partial class RequestBuilder : Java.Lang.Object

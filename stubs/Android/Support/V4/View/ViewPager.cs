@@ -74,8 +74,6 @@ namespace Android.Support.V4.View
 
         public void AddOnPageChangeListener(IOnPageChangeListener listener) => listeners.Add(listener);
 
-        public void RemoveOnPageChangeListener(IOnPageChangeListener listener) => listeners.Remove(listener);
-
         private void Populate()
         {
             if (adapter == null || adapter.Count == 0)

@@ -42,8 +42,6 @@ namespace Android.Support.V7.Widget
 
         public void AddOnScrollListener(OnScrollListener listener) => scrollListeners.Add(listener);
 
-        public void RemoveOnScrollListener(OnScrollListener listener) => scrollListeners.Remove(listener);
-
         public void ScrollToPosition(int position) => Scroll(position, ScrollStateIdle);
 
         public void SmoothScrollToPosition(int position) => Scroll(position, ScrollStateSettling);
@@ -225,7 +223,6 @@ namespace Android.Support.V7.Widget
 
             public void NotifyItemChanged(int position, Java.Lang.Object payload) => recycler?.ItemRangeChanged(position, 1, payload);
 
-            public void NotifyItemRangeChanged(int positionStart, int itemCount) => recycler?.ItemRangeChanged(positionStart, itemCount, null);
         }
 
         public abstract partial class ViewHolder : Java.Lang.Object
@@ -239,8 +236,6 @@ namespace Android.Support.V7.Widget
 
             /// <summary>The holder's position in the adapter, -1 while it is not bound.</summary>
             public int AdapterPosition { get; internal set; } = -1;
-
-            public int LayoutPosition => AdapterPosition;
 
             public int ItemViewType { get; internal set; }
         }
@@ -270,8 +265,6 @@ namespace Android.Support.V7.Widget
 
         /// <summary>Position 0 sits at the bottom (the screen lists the items bottom-up).</summary>
         public bool ReverseLayout { get; set; }
-
-        public bool StackFromEnd { get; set; }
 
         public int FindFirstVisibleItemPosition() => first;
     }

@@ -12,8 +12,6 @@ namespace Android.Support.V7.Widget
 
         public string Title { get; set; }
 
-        public string Subtitle { get; set; }
-
         public void SetTitleTextColor(Color color) { }
 
         public void SetSubtitleTextColor(Color color) { }
