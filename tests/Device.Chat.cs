@@ -25,7 +25,12 @@ namespace Ghost.Tests
         }
 
         /// <summary>Taps the nearest numbered view at or above the first line matching the pattern (a label inside it).</summary>
-        public string TapAbove(string pattern)
+        public string TapAbove(string pattern) => Above("tap", pattern);
+
+        /// <summary>Long-presses the nearest numbered view at or above the first line matching the pattern.</summary>
+        public string HoldAbove(string pattern) => Above("hold", pattern);
+
+        private string Above(string command, string pattern)
         {
             var lines = Last.Split('\n');
             int i = System.Array.FindIndex(lines, l => Regex.IsMatch(l, pattern));
@@ -33,7 +38,7 @@ namespace Ghost.Tests
             {
                 var match = Regex.Match(lines[i], @"\[(\d+)\]");
                 if (match.Success)
-                    return Do("tap " + match.Groups[1].Value);
+                    return Do(command + " " + match.Groups[1].Value);
             }
             throw new System.InvalidOperationException("nothing numbered at /" + pattern + "/:\n" + Last);
         }

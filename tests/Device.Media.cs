@@ -13,20 +13,6 @@ namespace Ghost.Tests
     /// <summary>Media steps (long press on a row, what a device received) and the media files tests make.</summary>
     public sealed partial class Device
     {
-        /// <summary>Long-presses the nearest numbered view at or above the first line matching the pattern.</summary>
-        public string HoldAbove(string pattern)
-        {
-            var lines = Last.Split('\n');
-            int i = Array.FindIndex(lines, l => Regex.IsMatch(l, pattern));
-            for (; i >= 0; i--)
-            {
-                var match = Regex.Match(lines[i], @"\[(\d+)\]");
-                if (match.Success)
-                    return Do("hold " + match.Groups[1].Value);
-            }
-            throw new InvalidOperationException("nothing numbered at /" + pattern + "/:\n" + Last);
-        }
-
         /// <summary>The contents of the files this device downloaded and decrypted.</summary>
         public byte[][] Received()
         {
