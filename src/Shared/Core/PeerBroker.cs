@@ -257,7 +257,7 @@ namespace Ghost.Shared.Core
 
     /// <summary>
     /// A connected peer (Invite) is outvited remotely first, while a pending one (Outvite) is
-    /// dropped only locally.
+    /// dropped only locally; other states do nothing.
     /// </summary>
     public void Remove(Peer peer)
     {
