@@ -23,8 +23,7 @@ namespace Ghost.Tests
         /// <summary>The file metadata of every stored row (name, size, format, resolution).</summary>
         public List<FileMeta> Metas()
         {
-            using var connection = new SQLiteConnection(Database, SQLiteOpenFlags.ReadOnly);
-            connection.BusyTimeout = TimeSpan.FromSeconds(5);
+            using var connection = ReadDatabase();
             return connection.Query<Row>("select * from Row").Select(r => FileMeta.ConvertFromJson(r.Contents)).ToList();
         }
 

@@ -36,7 +36,7 @@ namespace Ghost.Droid.Private
             return ToLocal(timestamp).ToString("yyyy/MM/dd ddd", CultureInfo.CreateSpecificCulture("en-US"));
         }
 
-        private static DateTime ToLocal(long timestamp)
+        internal static DateTime ToLocal(long timestamp)
         {
             return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(timestamp).ToLocalTime();
         }

@@ -107,7 +107,7 @@ namespace Ghost.Droid.Private
         {
             currentRow = row;
 
-            timeView.Text = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(row.Timestamp).ToLocalTime().ToString("HH:mm");
+            timeView.Text = Date.ToLocal(row.Timestamp).ToString("HH:mm");
             timeView.Visibility = dateVisible ? ViewStates.Visible : ViewStates.Gone;
 
             stateView.Text = row.State.ToString();
