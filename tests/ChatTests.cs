@@ -99,8 +99,14 @@ namespace Ghost.Tests
             using (a)
             using (b)
             {
-                a.OpenChat();
                 b.OpenChat();
+                b.Send("unseen");
+                b.WaitFor("\"Completed\"");
+                var unseen = b.AskRemove("unseen");
+                Assert.DoesNotContain("Friend's side", unseen);
+                Assert.DoesNotContain("Both sides", unseen);
+                b.Do("back");
+                a.OpenChat();
                 b.Send("mine");
                 b.Send("theirs");
                 b.Send("both");

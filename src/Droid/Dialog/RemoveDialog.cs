@@ -34,10 +34,10 @@ namespace Ghost.Droid.Dialog {
 
         /// <summary>
         /// The friend's side is offered only for outbound rows whose state is at or beyond
-        /// Completed. This relies on the enum's order.
+        /// Seen. This relies on the enum's order.
         /// </summary>
         bool IsDeletablePeer() {
-            if (row.State < Row.StateEnum.Completed) {
+            if (row.State < Row.StateEnum.Seen) {
                 return false;
             }
 
