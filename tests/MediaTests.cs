@@ -319,6 +319,12 @@ namespace Ghost.Tests
             File.WriteAllBytes(encrypted, bytes.Take(bytes.Length - 1).ToArray());
             Assert.False(new DecryptFile(key).Decrypt(encrypted, decrypted));
             Assert.False(File.Exists(decrypted));
+
+            var missing = Path.Combine(media.Folder, "missing");
+            Assert.False(new EncryptFile(key).Encrypt(missing, encrypted));
+            Assert.False(File.Exists(encrypted));
+            Assert.False(new DecryptFile(key).Decrypt(missing, decrypted));
+            Assert.False(File.Exists(decrypted));
         }
 
         [Fact]

@@ -238,6 +238,9 @@ namespace Ghost.Tests
             Assert.Equal(Peer.StateEnum.Invite, heldByB.State);
             foreach (var (to, by) in new[] { (heldByA, heldByB), (heldByB, heldByA) })
             {
+                using var rsa = new System.Security.Cryptography.RSACryptoServiceProvider();
+                rsa.FromXmlString(to.Public);
+                Assert.Equal(2048, rsa.KeySize);
                 var encrypt = new EncryptContents(to.Public);
                 Assert.Equal("hi", new DecryptContents(by.Private).Decrypt(encrypt.Base64AESKey(), encrypt.Encrypt("hi")));
             }

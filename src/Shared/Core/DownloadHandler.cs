@@ -131,7 +131,7 @@ namespace Ghost.Shared.Core
                     {
                         this.progressEvent?.Invoke(StateEnum.Paused, Progress.CreateHundredPercent());
                     }
-                    else // failure
+                    else if (State != File.StateEnum.Remove) // failure (Cancel has already reported its own)
                     {
                         RemoveDownloaded();
                         State = File.StateEnum.Remove;

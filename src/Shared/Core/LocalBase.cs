@@ -292,9 +292,8 @@ namespace Ghost.Shared.Core
         }
 
         /// <summary>
-        /// ExecuteNonQuery gives the number of rows deleted, so this returns true only when exactly
-        /// one peer was removed; an empty table or several peers both give false even if the delete
-        /// ran.
+        /// ExecuteNonQuery gives the number of rows deleted, so this returns true when at least one
+        /// peer was removed; an empty table gives false.
         /// </summary>
         public bool RemoveAllPeer()
         {
@@ -304,7 +303,7 @@ namespace Ghost.Shared.Core
                 var query = "delete from " + tableName;
 
                 int result = connection.CreateCommand(query).ExecuteNonQuery();
-                if (result != 1)
+                if (result < 1)
                 {
                     return false;
                 }
@@ -349,8 +348,7 @@ namespace Ghost.Shared.Core
         }
 
         /// <summary>
-        /// True only when exactly one row for this peer was deleted; zero or many deleted rows both
-        /// report false.
+        /// True when at least one row for this peer was deleted; zero deleted rows report false.
         /// </summary>
         public bool RemoveAllRow(string peer)
         {
@@ -361,7 +359,7 @@ namespace Ghost.Shared.Core
                 var query = "delete from " + tableName + " where Peer = ?";
 
                 int result = connection.CreateCommand(query, peer).ExecuteNonQuery();
-                if (result != 1)
+                if (result < 1)
                 {
                     return false;
                 }

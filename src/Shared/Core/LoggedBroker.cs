@@ -16,7 +16,11 @@ namespace Ghost.Shared.Core
       FireBase fireBase = new FireBase(user);
       fireBase.Auth((authSuccess) =>
       {
-        if (!authSuccess) return;
+        if (!authSuccess)
+        {
+          errorEvent?.Invoke(errorCodeBegin);
+          return;
+        }
         // The raw value is passed on and may be null; the log shows it as empty.
         fireBase.ReadLogged((snapshot) =>
         {
@@ -37,8 +41,11 @@ namespace Ghost.Shared.Core
       FireBase fireBase = new FireBase(user);
       fireBase.Auth((authSuccess) =>
       {
-        // When sign-in fails successEvent is not invoked.
-        if (!authSuccess) return;
+        if (!authSuccess)
+        {
+          successEvent?.Invoke(false);
+          return;
+        }
         fireBase.WriteLogged((loggedSuccess) =>
         {
           Logger.Info(title, "WriteLogged : " + loggedSuccess.ToString());

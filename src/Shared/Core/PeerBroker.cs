@@ -38,8 +38,8 @@ namespace Ghost.Shared.Core
     }
 
     /// <summary>
-    /// Runs once. Local peers load first so that incoming records can be matched against known
-    /// contacts.
+    /// Runs once, or again after a failed sign-in, which raises an error. Local peers load first so
+    /// that incoming records can be matched against known contacts.
     /// </summary>
     public void Init()
     {
@@ -52,7 +52,12 @@ namespace Ghost.Shared.Core
       fireBase.Auth((authSuccess) =>
       {
         Logger.Info(title, "Auth : " + authSuccess.ToString());
-        if (!authSuccess) return;
+        if (!authSuccess)
+        {
+          isInit = false;
+          ErrorEvent?.Invoke(errorCodeBegin + 6);
+          return;
+        }
         fireBase.ReadPeer((snapshot) => {
           LogWrite("ReadInvite:Add", snapshot);
           Process(snapshot);

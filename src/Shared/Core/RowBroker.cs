@@ -48,7 +48,7 @@ namespace Ghost.Shared.Core
         }
 
         /// <summary>
-        /// Calling this more than once does nothing. Local rows are loaded before authentication so
+        /// Calling this again does nothing unless sign-in failed, which raises an error. Local rows are loaded before authentication so
         /// the list is populated even when auth fails or is slow.
         /// </summary>
         public void Init()
@@ -63,7 +63,11 @@ namespace Ghost.Shared.Core
             {
                 Logger.Info(title, "Auth : " + authSuccess.ToString());
                 if (!authSuccess)
+                {
+                    isInit = false;
+                    ErrorEvent?.Invoke(errorCodeBegin + 18);
                     return;
+                }
 
                 ReadRow();
             });

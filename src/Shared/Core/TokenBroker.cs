@@ -17,8 +17,11 @@ namespace Ghost.Shared.Core
       FireBase fireBase = new FireBase(user);
       fireBase.Auth((authSuccess) =>
       {
-        // When sign-in fails successEvent never fires, so a caller waiting on it gets no result.
-        if (!authSuccess) return;
+        if (!authSuccess)
+        {
+          successEvent?.Invoke(false);
+          return;
+        }
         fireBase.WriteToken(token, (tokenSuccess) =>
         {
           Logger.Info(title, "TokenWrite : " + tokenSuccess.ToString());

@@ -15,8 +15,11 @@ namespace Ghost.Shared.Core
       FireBase fireBase = new FireBase(user);
       fireBase.Auth((authSuccess) =>
       {
-        // When sign-in fails the callback is never invoked, so callers get neither true nor false.
-        if (!authSuccess) return;
+        if (!authSuccess)
+        {
+          successEvent?.Invoke(false);
+          return;
+        }
         fireBase.WriteUID((uidSuccess) =>
         {
           Logger.Info(title, "UidWrite : " + uidSuccess.ToString());

@@ -43,8 +43,8 @@ namespace Ghost.Shared.Util
                     file.Directory.Create();
                 }
 
-                FileStream outFile = new FileStream( dstPath, FileMode.Create, FileAccess.ReadWrite );
-                FileStream inFile = new FileStream( srcPath, FileMode.Open, FileAccess.Read );
+                using FileStream outFile = new FileStream( dstPath, FileMode.Create, FileAccess.ReadWrite );
+                using FileStream inFile = new FileStream( srcPath, FileMode.Open, FileAccess.Read );
 
                 bool success = true;
                 while( true )
@@ -106,6 +106,10 @@ namespace Ghost.Shared.Util
 			catch( Exception ex )
 			{
                 Logger.Error( "DecryptFile", ex.ToString(), srcPath ); 
+                if( File.Exists( dstPath ) )
+                {
+                    File.Delete( dstPath );
+                }
 				return false;
 			}
 		}

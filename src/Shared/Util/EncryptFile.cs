@@ -41,8 +41,8 @@ namespace Ghost.Shared.Util
                     file.Directory.Create();
                 }
                 
-				FileStream outFile = new FileStream( dstPath, FileMode.Create, FileAccess.ReadWrite );
-                FileStream inFile = new FileStream( srcPath, FileMode.Open, FileAccess.Read );
+				using FileStream outFile = new FileStream( dstPath, FileMode.Create, FileAccess.ReadWrite );
+                using FileStream inFile = new FileStream( srcPath, FileMode.Open, FileAccess.Read );
 
                 byte[] srcData = new byte[ 2000000 ]; // 2M 
                 bool success = true;
@@ -92,6 +92,10 @@ namespace Ghost.Shared.Util
 			catch( Exception ex )
 			{
                 Logger.Error( "EncryptFile", ex.ToString(), srcPath ); 
+                if( File.Exists( dstPath ) )
+                {
+                    File.Delete( dstPath );
+                }
 				return false;
 			}
 		}

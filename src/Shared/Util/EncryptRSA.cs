@@ -16,7 +16,7 @@ namespace Ghost.Shared.Util
         {
             try
             {
-                var rsa = new RSACryptoServiceProvider();
+                using var rsa = new RSACryptoServiceProvider();
                 rsa.FromXmlString( key );
 
                 return rsa.Encrypt( data, RSAEncryptionPadding.Pkcs1 );
@@ -42,7 +42,7 @@ namespace Ghost.Shared.Util
         {
             try
             {
-                var rsa = new RSACryptoServiceProvider();
+                using var rsa = new RSACryptoServiceProvider();
                 rsa.FromXmlString( key );
 
                 return rsa.Decrypt( data, RSAEncryptionPadding.Pkcs1 );
@@ -61,7 +61,7 @@ namespace Ghost.Shared.Util
 
         public RSAKeyGenerator()
         {
-            rsa = new RSACryptoServiceProvider( 1024 );
+            rsa = new RSACryptoServiceProvider( 2048 );
         }
 
         public string GetPublicKey()
