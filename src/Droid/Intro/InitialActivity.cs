@@ -30,7 +30,8 @@ namespace Ghost.Droid.Intro
         /// </summary>
         private int retryCount = 0;
         /// <summary>
-        /// Set once creation starts and never cleared, so later taps only show a wait message.
+        /// Set while creation runs, so taps meanwhile only show a wait message; a failed
+        /// registration clears it so the user can try again.
         /// </summary>
         private bool createFlag = false;
 
@@ -146,6 +147,7 @@ namespace Ghost.Droid.Intro
             {
                 if (!success)
                 {
+                    createFlag = false;
                     new Builder (this)
                         .SetMessage ("System error : code 0")
                         .SetPositiveButton ("OK", (sender, e) =>
@@ -166,6 +168,7 @@ namespace Ghost.Droid.Intro
                         {
                             if (!tokenSuccess)
                             {
+                                createFlag = false;
                                 new Builder(this)
                                     .SetMessage("System error : code 1")
                                     .SetPositiveButton("OK", (sender, e) => { })

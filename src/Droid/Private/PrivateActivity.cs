@@ -480,11 +480,13 @@ namespace Ghost.Droid.Private
         }
 
         /// <summary>
-        /// This handler shows the toast directly, without RunOnUiThread.
+        /// Broker errors may arrive off the UI thread, so the toast is shown through RunOnUiThread.
         /// </summary>
         private void ErrorEvent(int code)
         {
-            Toast.MakeText(this, "Critical error : " + code, ToastLength.Short).Show();
+            RunOnUiThread(() => {
+                Toast.MakeText(this, "Critical error : " + code, ToastLength.Short).Show();
+            });
         }
 
         private ScollToBottomView CreateScrollToBottom()
@@ -775,6 +777,8 @@ namespace Ghost.Droid.Private
         /// </summary>
         private async void UploadRemoteContents(Android.Net.Uri uri)
         {
+            // OnDestroy clears rowBroker while the copy may still run, so the broker is kept here.
+            var broker = rowBroker;
             // A new GUID as the file name keeps each copied file separate.
             var file = string.Format("{0}", Guid.NewGuid());
             Android.Net.Uri dstUri = Android.Net.Uri.Parse
@@ -803,7 +807,7 @@ namespace Ghost.Droid.Private
 
             RealPath real = new RealPath(dstUri);
 
-            rowBroker.Upload(real.Path, meta);
+            broker.Upload(real.Path, meta);
         }
 
         private bool IsRemoteContents(Android.Net.Uri uri)

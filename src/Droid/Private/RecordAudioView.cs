@@ -170,13 +170,20 @@ namespace Ghost.Droid.Private
         }
         /// <summary>
         /// Safe to call more than once: the recorder is released only when it is set, and it is
-        /// nulled afterwards so a second Hide does nothing to it.
+        /// nulled afterwards so a second Hide does nothing to it. Stop throws when no audio was
+        /// captured yet or the recorder is in error; it is released all the same.
         /// </summary>
         private void Stop()
         {
             if (recorder != null)
             {
-                recorder.Stop();
+                try
+                {
+                    recorder.Stop();
+                }
+                catch (Exception)
+                {
+                }
                 recorder.Release();
             }
             recorder = null;
@@ -236,6 +243,7 @@ namespace Ghost.Droid.Private
             catch (Exception e)
             {
                 Toast.MakeText(Context, "Critical error unknown : " + e, ToastLength.Short).Show();
+                recorder.Release();
                 recorder = null;
                 Hide();
                 return;

@@ -194,7 +194,7 @@ namespace Ghost.Droid.Private
             else
             {
                 // The slot holds a header or spacer, so row becomes the oldest of the group above;
-                // it hides its time only if the row above is in the same minute.
+                // it hides its time only if the row above is from the same sender and minute.
                 if (list.Count > index && !list[index].IsRow())
                 {
                     bool dateVisible = true;
@@ -203,7 +203,7 @@ namespace Ghost.Droid.Private
                     if (index - 1 >= 0 && list[index - 1].IsRow())
                     {
                         Row prev = list[index - 1].GetRow();
-                        if (Date.IsSameMin(row.Timestamp, prev.Timestamp))
+                        if (prev.Flow == row.Flow && Date.IsSameMin(row.Timestamp, prev.Timestamp))
                         {
                             dateVisible = false;
                         }
@@ -394,7 +394,7 @@ namespace Ghost.Droid.Private
                     {
                         // Row sits alone between two spacers: with rows on both sides from the
                         // same sender and minute, both spacers go and the lower row hides its
-                        // time; same sender but other minute keeps one spacer.
+                        // time; another sender or minute keeps one spacer.
                         bool mergeRow = false;
                         bool removeSpace = true;
 
@@ -415,6 +415,10 @@ namespace Ghost.Droid.Private
                                 {
                                     removeSpace = false;
                                 }
+                            }
+                            else
+                            {
+                                removeSpace = false;
                             }
                         }
 

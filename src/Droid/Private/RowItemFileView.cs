@@ -172,9 +172,9 @@ namespace Ghost.Droid.Private
             // ".fileprovider", or this call throws.
             Android.Net.Uri uri = FileProvider.GetUriForFile(Context, Context.ApplicationContext.PackageName + ".fileprovider", path);
 
-            // MimeTypeMap expects the extension without a dot and in the form it has registered.
-            // An unregistered extension returns null.
-            string mimeType = MimeTypeMap.Singleton.GetMimeTypeFromExtension(ext);
+            // MimeTypeMap expects the extension without a dot and in lower case, the form it has
+            // registered. An unregistered extension returns null.
+            string mimeType = MimeTypeMap.Singleton.GetMimeTypeFromExtension(ext.ToLower());
             if (mimeType == null)
             {
                 return false;

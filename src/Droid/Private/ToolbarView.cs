@@ -27,7 +27,9 @@ namespace Ghost.Droid.Private
         {
             int[] attribute = new int[] { Resource.Attribute.actionBarSize };
             // Falls back to -1 if the attribute is missing, which as a height means match parent.
-            int actionBarSize = Context.ObtainStyledAttributes(attribute).GetDimensionPixelSize(0, -1);
+            var styled = Context.ObtainStyledAttributes(attribute);
+            int actionBarSize = styled.GetDimensionPixelSize(0, -1);
+            styled.Recycle();
 
             LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, actionBarSize);
             AddView(CreateOverflow());

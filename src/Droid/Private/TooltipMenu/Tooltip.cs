@@ -34,14 +34,14 @@ namespace Ghost.Droid.Private.TooltipMenu
             Orientation = Orientation.Vertical;
             
 
-            // The menu is added before it is positioned, and measured with wrap-content specs so
+            // The menu is added before it is positioned, and measured with unspecified specs (0) so
             // its height is known.
             LinearLayout menu = CreateDialog();
             AddView(menu);
 
             Coordinates anchor = new Coordinates(anchorView);
             Coordinates dialog = new Coordinates((ViewGroup)anchorView.Parent);
-            menu.Measure(-2, -2);
+            menu.Measure(0, 0);
             int height = menu.MeasuredHeight;
             if (IsUpArrow())
             {

@@ -101,5 +101,9 @@ namespace Android.Content.Res
         }
 
         public int GetDimensionPixelSize(int index, int defValue) => dimensions[index] ?? defValue;
+
+        public void Recycle()
+        {
+        }
     }
 }
