@@ -26,8 +26,8 @@ namespace Ghost.Droid.Private
         private void InitView()
         {
             int[] attribute = new int[] { Resource.Attribute.actionBarSize };
-            // Falls back to -1 if the attribute is missing, which as a height means match parent.
             var styled = Context.ObtainStyledAttributes(attribute);
+            // Falls back to -1 if the attribute is missing, which as a height means match parent.
             int actionBarSize = styled.GetDimensionPixelSize(0, -1);
             styled.Recycle();
 
