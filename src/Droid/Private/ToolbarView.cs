@@ -26,8 +26,10 @@ namespace Ghost.Droid.Private
         private void InitView()
         {
             int[] attribute = new int[] { Resource.Attribute.actionBarSize };
+            var styled = Context.ObtainStyledAttributes(attribute);
             // Falls back to -1 if the attribute is missing, which as a height means match parent.
-            int actionBarSize = Context.ObtainStyledAttributes(attribute).GetDimensionPixelSize(0, -1);
+            int actionBarSize = styled.GetDimensionPixelSize(0, -1);
+            styled.Recycle();
 
             LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, actionBarSize);
             AddView(CreateOverflow());
