@@ -279,6 +279,17 @@ namespace Ghost.Tests
         }
 
         [Theory]
+        [InlineData("file:///tmp/ghost-missing/photo.jpg")]
+        [InlineData("content://com.android.providers.downloads.documents/document/msf%3A1000")]
+        public void PickedUriWithNoLocalFileHasNoRealPath(string uri)
+        {
+            new Ghost.Droid.App(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer).OnCreate();
+            var realPath = new Ghost.Droid.Util.RealPath(Android.Net.Uri.Parse(uri));
+            Assert.Null(realPath.GetUri());
+            Assert.Null(realPath.Path);
+        }
+
+        [Theory]
         [InlineData("photo.JPG", Row.FormatEnum.Image)]
         [InlineData("drawing.png", Row.FormatEnum.Image)]
         [InlineData("clip.mp4", Row.FormatEnum.Video)]

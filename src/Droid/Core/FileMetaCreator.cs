@@ -47,14 +47,15 @@ namespace Ghost.Droid.Core
             }
 
             var displayName = string.Empty;
+            // A missing column has index -1, which IsNull does not take; the name then stays empty.
             var displayNameId = cursor.GetColumnIndex (OpenableColumns.DisplayName);
-            if (!cursor.IsNull (displayNameId))
+            if (displayNameId >= 0 && !cursor.IsNull (displayNameId))
                 displayName = cursor.GetString (displayNameId);
             
-            // -1 marks an unknown size and is kept when the provider gives no size column value.
+            // -1 marks an unknown size and is kept when the provider gives no size column or value.
             var fileSize = -1L;
             var fileSizeId = cursor.GetColumnIndex (OpenableColumns.Size);
-            if (!cursor.IsNull (fileSizeId))
+            if (fileSizeId >= 0 && !cursor.IsNull (fileSizeId))
                 fileSize = long.Parse(cursor.GetString (fileSizeId));
 
             cursor.Close ();

@@ -90,8 +90,8 @@ namespace Ghost.Droid.Core
                 }
 
                 // The listener is added before sign-in starts so the state change from
-                // SignInAnonymously is not missed. It is never removed, so each call adds another
-                // listener that fires on every later auth change.
+                // SignInAnonymously is not missed. It removes itself once it reports a signed-in
+                // user, so listeners from earlier calls do not pile up.
                 AuthStateListener listener = new AuthStateListener(authEvent);
                 instance.AddAuthStateListener(listener);
                 instance.SignInAnonymously().AddOnCompleteListener(new CompleteListener());
@@ -656,6 +656,7 @@ namespace Ghost.Droid.Core
             {
                 if(auth.CurrentUser != null)
                 {
+                    auth.RemoveAuthStateListener(this);
                     authEvent?.Invoke(true);
                     return;
                 }

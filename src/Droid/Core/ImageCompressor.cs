@@ -25,9 +25,9 @@ namespace Ghost.Droid.Core
         public ImageCompressor(string srcPath, string dstPath)
         {
             // Plain paths are turned into file URIs so that ImageResolution and RealPath get a
-            // Uri.
-            this.srcUri = Uri.Parse("file://" + srcPath);
-            this.dstUri = Uri.Parse("file://" + dstPath);
+            // Uri; FromFile encodes characters such as '#' and '%' that parsing would misread.
+            this.srcUri = Uri.FromFile(new Java.IO.File(srcPath));
+            this.dstUri = Uri.FromFile(new Java.IO.File(dstPath));
         }
 
         public bool Compress()
@@ -58,9 +58,9 @@ namespace Ghost.Droid.Core
 
         public void SaveBitmap(Bitmap bitmap)
         {
-            // FileMode.Create replaces any existing file. The stream is not closed if Compress
+            // FileMode.Create replaces any existing file. The stream is closed even if Compress
             // throws.
-            var stream = new FileStream(dstUri.Path, FileMode.Create);
+            using var stream = new FileStream(dstUri.Path, FileMode.Create);
             // Quality 20 of 100 trades a lot of detail for a much smaller file.
             bitmap.Compress(Bitmap.CompressFormat.Jpeg, 20, stream);
             stream.Close();
@@ -148,7 +148,13 @@ namespace Ghost.Droid.Core
             Matrix matrix = OrientMatrix(width, height);
 
             // Crops to the full decoded size and applies the orientation matrix without filtering.
-            return Bitmap.CreateBitmap(bitmap, 0, 0, width, height, matrix, false);
+            // A new bitmap leaves the decoded one unused, so its pixels are freed at once.
+            Bitmap oriented = Bitmap.CreateBitmap(bitmap, 0, 0, width, height, matrix, false);
+            if (oriented != bitmap)
+            {
+                bitmap.Recycle();
+            }
+            return oriented;
         }
 
         /// <summary>

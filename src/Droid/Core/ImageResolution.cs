@@ -87,8 +87,8 @@ namespace Ghost.Droid.Core
         }
 
         /// <summary>
-        /// Only the two quarter-turn orientations swap axes; flips, half turns and unreadable EXIF
-        /// keep the stored order.
+        /// Only the quarter-turn orientations (with or without a flip) swap axes; flips, half turns
+        /// and unreadable EXIF keep the stored order.
         /// </summary>
         private bool IsRotated ()
         {
@@ -109,14 +109,16 @@ namespace Ghost.Droid.Core
                         return false;
                     case Orientation.Rotate180:
                         return false;
-                    // Transverse is also a quarter turn combined with a flip, yet it keeps the
-                    // stored order here.
+                    // Transverse and Transpose are quarter turns combined with a flip, so they swap
+                    // too.
                     case Orientation.Rotate270:
                         return true;
                     case Orientation.Rotate90:
                         return true;
                     case Orientation.Transverse:
-                        return false;
+                        return true;
+                    case Orientation.Transpose:
+                        return true;
                     default:
                         return false;
                 }

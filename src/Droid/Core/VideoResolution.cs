@@ -18,9 +18,10 @@ namespace Ghost.Droid.Core
 
         public Resolution Get ()
         {
+            MediaMetadataRetriever retriever = null;
             try
             {
-                var retriever = new MediaMetadataRetriever ();
+                retriever = new MediaMetadataRetriever ();
                 retriever.SetDataSource (App.GetInstance().BaseContext, uri);
                 var videoWidth = retriever.ExtractMetadata (MetadataKey.VideoWidth);
                 // Missing width or height metadata yields an empty resolution rather than a
@@ -44,6 +45,11 @@ namespace Ghost.Droid.Core
             catch (System.Exception)
             {
                 return Resolution.CreateEmpty ();
+            }
+            finally
+            {
+                // The native retriever is released on every way out, success or failure.
+                retriever?.Release ();
             }
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.App;
 using Android.Content;
 using Android.Graphics;
@@ -398,11 +399,11 @@ namespace Ghost.Droid.Dialog
                 }
 
                 var result = Shared.Util.UserCreator.AvailableChar();
-                // Only the last character of the source is checked, so a pasted string is accepted
-                // or rejected on its final character alone.
-                var check = source.CharAt(source.Length() - 1).ToString();
+                // Every character of the source is checked, so a pasted string is accepted only
+                // when all of it is allowed.
+                var check = source.ToString().Substring(start, end - start);
 
-                if(result.Contains(check))
+                if(check.All(c => result.IndexOf(c) >= 0))
                 {
                     return null;
                 }

@@ -255,8 +255,10 @@ namespace Ghost.Droid.Dialog {
                     }));
                     player.Prepare();
                 } catch (Exception e) {
-                    // A failure is only logged, and the dialog stays open with no player.
+                    // A failure is logged and the unprepared player released, so the dialog stays
+                    // open with no player and the next Start builds a new one.
                     Logger.Write(e.ToString());
+                    Stop();
                 }
             }
         }
@@ -423,7 +425,9 @@ namespace Ghost.Droid.Dialog {
                 if (dialog.IsPlaying()) {
                     return;
                 }
-                if (!touched) {
+                // The polling task keeps setting the bar while a drag has paused the player; only
+                // the user's own changes seek.
+                if (!touched || !fromUser) {
                     return;
                 }
                 // Maps bar position back to milliseconds: 250 of 1000 on a 120000 ms track gives

@@ -381,10 +381,10 @@ namespace Ghost.Droid.Gallery
 					return;
 				}
 
-				// Only drags bracketed by OnStartTrackingTouch/OnStopTrackingTouch seek; progress
-				// set by Update while the view reports state arrives with touched false and is
-				// ignored, so it cannot feed back into SeekTo.
-				if (!this.touched)
+				// Only the user's own changes during a drag bracketed by OnStartTrackingTouch/
+				// OnStopTrackingTouch seek; progress set by Update while the view reports state
+				// arrives with fromUser false and is ignored, so it cannot feed back into SeekTo.
+				if (!this.touched || !fromUser)
 				{
 					return;
 				}

@@ -61,10 +61,14 @@ namespace Ghost.Droid.Gallery
             // The video surface stays hidden until Start so the thumbnail shows instead.
             videoView.Visibility = ViewStates.Gone;
             // Progress polling starts only once the media is prepared, when duration and position
-            // are valid.
+            // are valid. A task left from an earlier preparation is cancelled first, and each task
+            // runs on the thread pool, since its endless loop would hold the serial executor.
             videoView.SetOnPreparedListener(new PrepareListener(() => {
+                if (progressTaks != null) {
+                    progressTaks.Cancel(true);
+                }
                 progressTaks = new UpdateProgressTask(this, controllerView, uri);
-                progressTaks.Execute();
+                progressTaks.ExecuteOnExecutor(AsyncTask.ThreadPoolExecutor);
             }));
             return videoView;
         }
@@ -96,6 +100,9 @@ namespace Ghost.Droid.Gallery
             if (controllerView == null) {
                 return;
             }
+            // A hide animation still running loses its end listener, so it cannot set the
+            // controller Gone right after it is shown.
+            controllerView.Animation?.SetAnimationListener(null);
             controllerView.Visibility = ViewStates.Visible;
             // Repeated calls restart the 3 second timer rather than stacking hides.
             if (handler != null) {

@@ -25,11 +25,12 @@ namespace Ghost.Droid.Util {
 
       private string GetbyQuery() {
          string path = null;
+         ICursor cursor = null;
          try {
             string[] projection = { MediaStore.Images.Media.InterfaceConsts.Data };
             // A null cursor throws here and is caught below, so this path yields null rather than
             // failing.
-            ICursor cursor = App.GetInstance().ContentResolver.Query(uri, projection, null, null, null);
+            cursor = App.GetInstance().ContentResolver.Query(uri, projection, null, null, null);
             if (cursor.MoveToFirst()) {
                int columnIndex = cursor.GetColumnIndexOrThrow(MediaStore.Images.Media.InterfaceConsts.Data);
                path = cursor.GetString(columnIndex);
@@ -37,6 +38,8 @@ namespace Ghost.Droid.Util {
             cursor.Close();
             return path;
          } catch (System.Exception) {
+            // A result without the data column throws above; its cursor is closed here.
+            cursor?.Close();
             return null;
          }
       }
@@ -60,9 +63,12 @@ namespace Ghost.Droid.Util {
             }
          } else if (IsDownloadsDocument()) {
             string id = DocumentsContract.GetDocumentId(uri);
-            // The downloads document id must be numeric, otherwise long.Parse throws out of this
-            // method.
-            Uri contentUri = ContentUris.WithAppendedId(Uri.Parse("content://downloads/public_downloads"), long.Parse(id));
+            // Only a numeric downloads document id maps to a public download; any other id (such
+            // as "raw:..." or "msf:...") gives null, so GetUri falls back to a query.
+            if (!long.TryParse(id, out long number)) {
+               return null;
+            }
+            Uri contentUri = ContentUris.WithAppendedId(Uri.Parse("content://downloads/public_downloads"), number);
             return GetDataColumn(context, contentUri, null, null);
          } else if (IsMediaDocument()) {
             string[] split = DocumentsContract.GetDocumentId(uri).Split(':');
@@ -103,7 +109,8 @@ namespace Ghost.Droid.Util {
 
       public string Path {
          get {
-            return GetUri().Path;
+            // Null when no existing local file can be resolved, as GetUri gives.
+            return GetUri()?.Path;
          }
       }
 

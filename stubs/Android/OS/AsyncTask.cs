@@ -30,6 +30,11 @@ namespace Android.OS
 
         protected virtual void OnCancelled(Java.Lang.Object result) => OnCancelled();
 
+        /// <summary>Here every task has a thread of its own, so the pool executor is a plain marker.</summary>
+        public static Java.Util.Concurrent.IExecutor ThreadPoolExecutor { get; }
+
+        public AsyncTask ExecuteOnExecutor(Java.Util.Concurrent.IExecutor exec, params Java.Lang.Object[] @params) => Execute(@params);
+
         public AsyncTask Execute(params Java.Lang.Object[] @params)
         {
             if (Status != AsyncTaskStatus.Pending)

@@ -48,6 +48,12 @@ namespace Firebase.Auth
                 listeners.Add(listener);
         }
 
+        public void RemoveAuthStateListener(IAuthStateListener listener)
+        {
+            lock (listeners)
+                listeners.Remove(listener);
+        }
+
         /// <summary>Signs in as a new anonymous user with a fresh uid; a device already signed in stays that user.</summary>
         public Android.Gms.Tasks.Task SignInAnonymously()
         {
