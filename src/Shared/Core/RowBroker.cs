@@ -48,8 +48,8 @@ namespace Ghost.Shared.Core
         }
 
         /// <summary>
-        /// Calling this again does nothing unless sign-in failed, which raises an error. Local rows are loaded before authentication so
-        /// the list is populated even when auth fails or is slow.
+        /// Calling this again does nothing unless sign-in failed, which raises an error. Local rows
+        /// are loaded before authentication so the list is populated even when auth fails or is slow.
         /// </summary>
         public void Init()
         {
