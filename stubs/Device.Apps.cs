@@ -171,7 +171,7 @@ namespace Stubs
             if (PendingRequest == null)
                 return "no app is waiting";
             Answer(Result.Canceled, null);
-            return (string)null;
+            return null;
         });
 
         private static void Answer(Result result, Intent data)

@@ -1,5 +1,5 @@
 // Stand-in for the device's owner: starts the app as the launcher does and carries out the host's
-// commands (PLAN.md "The host example"), returning what the screen then shows. example/Program.cs reads
+// commands (README, "Run the app"), returning what the screen then shows. example/Program.cs reads
 // the commands; tests can call Start and Command the same way.
 using System;
 using System.Linq;
@@ -126,7 +126,7 @@ namespace Stubs
                     break;
                 case "notifications":
                     output = Looper.MainLooper.Run(() => Notifications.Count == 0 ? "no notifications"
-                        : string.Join("\n", Notifications.Select((n, i) => (i + 1) + ". " + n.notification)));
+                        : string.Join("\n", Notifications.Select((entry, i) => (i + 1) + ". " + entry.notification)));
                     break;
                 case "open":
                     if (!numbered || !Open(n))

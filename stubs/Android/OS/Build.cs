@@ -3,6 +3,8 @@ namespace Android.OS
 {
     public enum BuildVersionCodes
     {
+        Kitkat = 19,
+        Lollipop = 21,
         N = 24,
         P = 28,
     }

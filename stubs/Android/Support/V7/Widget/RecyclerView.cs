@@ -9,6 +9,8 @@ namespace Android.Support.V7.Widget
 {
     public partial class RecyclerView : ViewGroup
     {
+        public const int NoPosition = -1;
+
         private Adapter adapter;
         private LayoutManager layout;
         private readonly List<ViewHolder> holders = new List<ViewHolder>();
@@ -35,7 +37,7 @@ namespace Android.Support.V7.Widget
         public void SetLayoutManager(LayoutManager layout)
         {
             this.layout = layout;
-            layout.first = holders.Count == 0 ? -1 : 0;
+            layout.first = holders.Count == 0 ? NoPosition : 0;
         }
 
         public LayoutManager GetLayoutManager() => layout;
@@ -113,7 +115,7 @@ namespace Android.Support.V7.Widget
         {
             var holder = holders[position];
             holders.RemoveAt(position);
-            holder.AdapterPosition = -1;
+            holder.AdapterPosition = NoPosition;
             RemoveView(holder.ItemView);
         }
 
@@ -140,7 +142,7 @@ namespace Android.Support.V7.Widget
             }
             if (layout != null)
             {
-                layout.first = count == 0 ? -1 : System.Math.Max(0, System.Math.Min(layout.first, count - 1));
+                layout.first = count == 0 ? NoPosition : System.Math.Max(0, System.Math.Min(layout.first, count - 1));
             }
         }
 
@@ -175,7 +177,7 @@ namespace Android.Support.V7.Widget
             if (layout != null)
             {
                 int first = layout.first >= start + count ? layout.first - count : layout.first >= start ? start : layout.first;
-                layout.first = holders.Count == 0 ? -1 : System.Math.Min(first, holders.Count - 1);
+                layout.first = holders.Count == 0 ? NoPosition : System.Math.Min(first, holders.Count - 1);
             }
         }
 
