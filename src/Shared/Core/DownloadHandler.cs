@@ -19,7 +19,7 @@ namespace Ghost.Shared.Core
 
         readonly int errorCodeBegin = 3000;
         readonly string title = "Download";
-        bool cancelledOnDecrypting = false;
+        bool downloadCancelled = false;
 
         readonly Action<StateEnum, Progress> progressEvent;
         readonly Action<int> errorEvent;
@@ -34,7 +34,7 @@ namespace Ghost.Shared.Core
         {
             fileUri = new TransferFileUri(rowKey);
             
-            file = File.Create(rowID, rowKey, string.Empty, File.StateEnum.Downloading, fileUri.DownloadDecrypted().ToString(), aesKey);
+            file = File.Create(rowID, rowKey, string.Empty, File.StateEnum.Downloading, fileUri.DownloadDecrypted(), aesKey);
             decryptFile = new DecryptFile(file.AESKey);
 
             this.firebase = firebase;
@@ -67,7 +67,7 @@ namespace Ghost.Shared.Core
 
         string GetRowKey() { return file.RowKey; }
         public int GetRowID() { return file.RowID; }
-        public byte[] ASEKey() { return file.AESKey; }
+        public byte[] AESKey() { return file.AESKey; }
 
         public bool IsValid()
         {
@@ -102,7 +102,7 @@ namespace Ghost.Shared.Core
         {
             Task.Factory.StartNew(() =>
             {
-                if (cancelledOnDecrypting) { return false; }
+                if (downloadCancelled) { return false; }
 
                 if (State == File.StateEnum.Downloaded && IsDownloadExist())
                 {
@@ -168,7 +168,7 @@ namespace Ghost.Shared.Core
                 this.progressEvent?.Invoke(StateEnum.Transfer, new Progress(progress.BytesTransferred, progress.TotalByteCount));
                 Logger.Info(title, "Progress : " + progress.BytesTransferred, GetRowKey());
             },
-            Success => // onComplete
+            snapshot => // onComplete
             {
                 Logger.Info(title, "Succes", GetRowKey());
                 firebase.Delete(GetRowKey(),
@@ -186,9 +186,9 @@ namespace Ghost.Shared.Core
                     Logger.Error(title, "Delete", GetRowKey());
                 });
             },
-            Paused =>
+            snapshot =>
             {
-                this.progressEvent?.Invoke(StateEnum.Paused, new Progress(Paused.BytesTransferred, Paused.TotalByteCount));
+                this.progressEvent?.Invoke(StateEnum.Paused, new Progress(snapshot.BytesTransferred, snapshot.TotalByteCount));
                 Logger.Info(title, "Paused", GetRowKey());
             },
             () => // onFail
@@ -223,7 +223,7 @@ namespace Ghost.Shared.Core
                 if (TransferTask != null)
                 {
                     TransferTask.Cancel(); // with no callback
-                    cancelledOnDecrypting = true;
+                    downloadCancelled = true;
                     return true;
                 }
 

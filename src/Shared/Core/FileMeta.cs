@@ -104,7 +104,7 @@ namespace Ghost.Shared.Core
 
         public string ConvertToJson()
         {
-            return JsonConvert.SerializeObject(this).ToString();
+            return JsonConvert.SerializeObject(this);
         }
     }
 }

@@ -3,7 +3,7 @@ namespace Ghost.Shared.Core
     interface ITransferHandler
     {
         int GetRowID();
-        byte[] ASEKey(); 
+        byte[] AESKey(); 
 
         bool IsValid();
         bool Pause(); 

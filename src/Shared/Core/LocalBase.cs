@@ -83,7 +83,7 @@ namespace Ghost.Shared.Core
             var query = @"SELECT COUNT(*) FROM sqlite_master WHERE type = 'table' AND name = ?";
             var command = connection.CreateCommand(query, name);
 
-            return Convert.ToInt32(command.ExecuteScalar<int>()) == 1;
+            return command.ExecuteScalar<int>() == 1;
         }
 
         /// <summary>

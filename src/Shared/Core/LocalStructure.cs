@@ -140,7 +140,7 @@ namespace Ghost.Shared.Core
         public string Peer { get; set; }
         public FormatEnum Format { get; set; }
         public string RowKey { get; set; } //Finger print
-        public string Contents { get; set; } // Context or file name
+        public string Contents { get; set; } // Message text, or FileMeta JSON for storage formats
         public long Timestamp { get; set; }
         public FlowEnum Flow { get; set; }
         private StateEnum state;
@@ -155,13 +155,13 @@ namespace Ghost.Shared.Core
                 state = value;
 
                 // Entering Seen stamps StartedTime with the current UTC milliseconds since 1970.
-                // SQLite-net also sets State when loading a row from the database, so a stored
-                // Seen row gets a fresh stamp on every read.
+                // SQLite-net also sets State when loading a row, but sets StartedTime after it,
+                // so the stored StartedTime replaces this stamp.
                 if (state == StateEnum.Seen)
                 {
-                    DateTime Epoch = DateTime.Now;
-                    Epoch = Epoch.ToUniversalTime();
-                    StartedTime = (long)(Epoch.Subtract(new DateTime(1970, 1, 1)).TotalMilliseconds);
+                    DateTime now = DateTime.Now;
+                    now = now.ToUniversalTime();
+                    StartedTime = (long)(now.Subtract(new DateTime(1970, 1, 1)).TotalMilliseconds);
                 }
             }
         }
@@ -436,7 +436,7 @@ namespace Ghost.Shared.Core
         {
         }
 
-        public static File Create(int rowID, string rowKey, string session, StateEnum state, string filePath, byte[] AESKey)
+        public static File Create(int rowID, string rowKey, string session, StateEnum state, string filePath, byte[] aesKey)
         {
             File file = new File
             {
@@ -446,7 +446,7 @@ namespace Ghost.Shared.Core
                 Session = session,
                 State = state,
                 FilePath = filePath,
-                AESKey = AESKey
+                AESKey = aesKey
             };
 
             file.Flush();
@@ -454,12 +454,12 @@ namespace Ghost.Shared.Core
             return file;
         }
 
-        public static File Read(int RowID)
+        public static File Read(int rowID)
         {
-            File file = LocalBase.GetInstance().ReadFile(RowID);
+            File file = LocalBase.GetInstance().ReadFile(rowID);
             if (file == null)
             {
-                Logger.Error(title, "Read failed", RowID.ToString());
+                Logger.Error(title, "Read failed", rowID.ToString());
             }
 
             return file;

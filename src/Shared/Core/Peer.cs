@@ -172,9 +172,9 @@ namespace Ghost.Shared.Core
 
         public IEnumerator GetEnumerator()
         {
-            foreach(Peer row in list)
+            foreach(Peer peer in list)
             {
-                yield return row;
+                yield return peer;
             }
         }
     }

@@ -28,7 +28,7 @@ namespace Ghost.Shared.Core
         public Action<int> ErrorEvent;
 
         /// <summary>
-        /// Error codes raised by this class are offsets from this base, 2000 through 2017; handler
+        /// Error codes raised by this class are offsets from this base, 2000 through 2018; handler
         /// callbacks pass their own codes through unchanged.
         /// </summary>
         private readonly int errorCodeBegin = 2000;
@@ -266,7 +266,7 @@ namespace Ghost.Shared.Core
         /// </summary>
         private void ProcessBatch(List<RowWrapper> rowWrapperList)
         {
-            var rowList = new List<Row>();
+            var newRows = new List<Row>();
             var contentsPairList = new List<RowPair>();
             var actionList = new List<ActionPair>();
             foreach (var wrapper in rowWrapperList)
@@ -289,11 +289,11 @@ namespace Ghost.Shared.Core
 
                         if (payload != null)
                         {
-                            // CreateMem builds the row in memory only; Row.Flush(rowList) after
+                            // CreateMem builds the row in memory only; Row.Flush(newRows) after
                             // the loop persists the whole batch at once.
                             var row = Row.CreateMem(PeerID(), contentsFormat.Format(), wrapper.GetRowKey(), payload, wrapper.GetTimestamp(), contentsFormat.Flow(), contentsFormat.State());
                             contentsPairList.Add(new RowPair(row, wrapper.AESKey(PrivateKey())));
-                            rowList.Add(row);
+                            newRows.Add(row);
                         }
                     }
                     else if (wrapper.IsAction())
@@ -310,8 +310,8 @@ namespace Ghost.Shared.Core
                     }                  
                 }
             }
-            Row.Flush(rowList);
-            AddToList(rowList);
+            Row.Flush(newRows);
+            AddToList(newRows);
 
             foreach (var action in actionList)
                 UpdateToList(action.Contents(), action.ActionType().State());
@@ -1177,7 +1177,7 @@ namespace Ghost.Shared.Core
                         }
 
                         meta.Size = progress.Transferred();
-                        WriteRow(row.RowKey, meta.Format.ToString(), meta.ConvertToJson(), new EncryptContents(PublicKey(), uploadHandler.ASEKey()));
+                        WriteRow(row.RowKey, meta.Format.ToString(), meta.ConvertToJson(), new EncryptContents(PublicKey(), uploadHandler.AESKey()));
                     }
                     else if (state == UploadHandler.StateEnum.Paused)
                     {

@@ -83,7 +83,7 @@ namespace Ghost.Shared.Core
         string GetOriginal() { return file.FilePath; }
         string GetRowKey() { return file.RowKey; }
         public int GetRowID() { return file.RowID; }
-        public byte[] ASEKey() { return file.AESKey; }
+        public byte[] AESKey() { return file.AESKey; }
 
         public bool IsValid()
         {
@@ -218,16 +218,16 @@ namespace Ghost.Shared.Core
                 this.progressEvent?.Invoke(UploadHandler.StateEnum.Transfer, new Progress(progress.BytesTransferred, progress.TotalByteCount));
                 Logger.Info(title, "Progress : " + progress.BytesTransferred, GetRowKey());
             },
-            Success => // onComplete
+            snapshot => // onComplete
             {
                 RemoveEncrypted();
                 State = File.StateEnum.Uploaded;
-                this.progressEvent?.Invoke(UploadHandler.StateEnum.Success, new Progress(Success.BytesTransferred, Success.TotalByteCount));
+                this.progressEvent?.Invoke(UploadHandler.StateEnum.Success, new Progress(snapshot.BytesTransferred, snapshot.TotalByteCount));
                 Logger.Info(title, "Success", GetRowKey());
             },
-            Paused =>
+            snapshot =>
             {
-                this.progressEvent?.Invoke(UploadHandler.StateEnum.Paused, new Progress(Paused.BytesTransferred, Paused.TotalByteCount));
+                this.progressEvent?.Invoke(UploadHandler.StateEnum.Paused, new Progress(snapshot.BytesTransferred, snapshot.TotalByteCount));
                 Logger.Info(title, "Paused", GetRowKey());
             },
             () => // onFail
