@@ -28,8 +28,8 @@ namespace Ghost.Droid.Core
             if (uri.Scheme.Equals ("content"))
                 return App.GetInstance().ContentResolver.GetType(uri);
 
-            var mime = MimeTypeMap.GetFileExtensionFromUrl (uri.ToString ());
-            return MimeTypeMap.Singleton.GetMimeTypeFromExtension (mime.ToLower ());
+            var extension = MimeTypeMap.GetFileExtensionFromUrl (uri.ToString ());
+            return MimeTypeMap.Singleton.GetMimeTypeFromExtension (extension.ToLower ());
         }
 
         public Row.FormatEnum Get ()

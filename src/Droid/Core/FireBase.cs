@@ -243,8 +243,8 @@ namespace Ghost.Droid.Core
         }
 
         /// <summary>
-        /// Deletes one notice by the key WritePeer returned; a key that no longer exists still
-        /// completes without error.
+        /// Deletes one notice posted to this user, by the key ReadPeer reported; a key that no
+        /// longer exists still completes without error.
         /// </summary>
         public void RemovePeer(string peerKey, Action<bool> removeEvent)
         {

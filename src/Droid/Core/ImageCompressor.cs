@@ -74,8 +74,8 @@ namespace Ghost.Droid.Core
             // Half of the decoded size is the centre, so 180, 90 and 270 degree turns spin about
             // the image centre. The matrix passed to CreateBitmap is what sets the final
             // placement.
-            int w = width / 2;
-            int h = height / 2;
+            int centerX = width / 2;
+            int centerY = height / 2;
 
             // A missing or unreadable orientation tag leaves the identity matrix, so the image is
             // kept as decoded.
@@ -95,15 +95,15 @@ namespace Ghost.Droid.Core
             }
             else if(orientation == Orientation.Rotate180)
             {
-                matrix.SetRotate(180, w, h);
+                matrix.SetRotate(180, centerX, centerY);
             }
             else if(orientation == Orientation.Rotate270)
             {
-                matrix.SetRotate(270, w, h);
+                matrix.SetRotate(270, centerX, centerY);
             }
             else if(orientation == Orientation.Rotate90)
             {
-                matrix.SetRotate(90, w, h);
+                matrix.SetRotate(90, centerX, centerY);
             }
             else if(orientation == Orientation.Transverse)
             {

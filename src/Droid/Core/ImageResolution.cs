@@ -75,11 +75,11 @@ namespace Ghost.Droid.Core
         private Resolution FindFromExif ()
         {
             var realPath = new RealPath(uri);
-            var intf = new ExifInterface(realPath.GetUri().Path);
+            var exif = new ExifInterface(realPath.GetUri().Path);
             // Zero is the default when a tag is absent; either side missing yields null rather
             // than a half-filled size.
-            var w = intf.GetAttributeInt (ExifInterface.TagImageWidth, 0);
-            var h = intf.GetAttributeInt (ExifInterface.TagImageLength, 0);
+            var w = exif.GetAttributeInt (ExifInterface.TagImageWidth, 0);
+            var h = exif.GetAttributeInt (ExifInterface.TagImageLength, 0);
 
             if (w == 0 || h == 0)
                 return null;
@@ -95,9 +95,9 @@ namespace Ghost.Droid.Core
             try
             {
                 var realPath = new RealPath(uri);
-                var orientation = new ExifInterface(realPath.GetUri().Path);
-                var rotation = (Orientation) orientation.GetAttributeInt (ExifInterface.TagOrientation, 0);
-                switch (rotation)
+                var exif = new ExifInterface(realPath.GetUri().Path);
+                var orientation = (Orientation) exif.GetAttributeInt (ExifInterface.TagOrientation, (int)Orientation.Undefined);
+                switch (orientation)
                 {
                     case Orientation.Normal:
                         return false;

@@ -124,10 +124,10 @@ namespace Ghost.Droid.Intro
             };
             startButton.SetImageResource (Resource.Drawable.start_button);
             startButton.SetBackgroundColor (Android.Graphics.Color.Transparent);
-            var params2 = new LinearLayout.LayoutParams (LinearLayout.LayoutParams.WrapContent, LinearLayout.LayoutParams.WrapContent);
-            startButton.LayoutParameters = params2;
-            params2.Gravity = GravityFlags.Bottom | GravityFlags.CenterHorizontal;
-            params2.Weight = 0f;
+            var startParams = new LinearLayout.LayoutParams (LinearLayout.LayoutParams.WrapContent, LinearLayout.LayoutParams.WrapContent);
+            startButton.LayoutParameters = startParams;
+            startParams.Gravity = GravityFlags.Bottom | GravityFlags.CenterHorizontal;
+            startParams.Weight = 0f;
             return startButton;
         }
 

@@ -55,7 +55,7 @@ namespace Ghost.Droid.Peers
         }
 
         /// <summary>
-        /// A payload marks a partial rebind so only the timer part of each row refreshes.
+        /// A payload marks a partial rebind so only the new-message count of each row refreshes.
         /// </summary>
         public void UpdateTimer ()
         {
@@ -122,7 +122,7 @@ namespace Ghost.Droid.Peers
             if (!(holder is PeerItemViewHolder casted))
                 return;
             // A holder not bound to a position reports -1 and is skipped to avoid an index error.
-            if (holder.AdapterPosition == -1)
+            if (holder.AdapterPosition == RecyclerView.NoPosition)
                 return;
             var item = list[holder.AdapterPosition];
             if (item.IsPeer())

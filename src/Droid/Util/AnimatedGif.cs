@@ -18,11 +18,11 @@ namespace Ghost.Droid.Util {
                return false;
             }
             // The six-byte header is compared against "GIF89a" and "GIF87a".
-            int read = 6;
-            byte[] bytes = new byte[read];
+            int headerLength = 6;
+            byte[] bytes = new byte[headerLength];
             FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read);
             // Files shorter than the header are not GIFs.
-            if (stream.Read(bytes, 0, read) != read) {
+            if (stream.Read(bytes, 0, headerLength) != headerLength) {
                stream.Close();
                return false;
             }

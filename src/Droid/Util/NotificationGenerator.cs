@@ -27,7 +27,8 @@ namespace Ghost.Droid.Util {
          // Incremented before use: the first notification gets 3435.
          code++;
          Intent intent = new Intent(context, typeof(PeersActivity));
-         // ClearTop reuses an open PeersActivity instead of stacking another one.
+         // ClearTop finishes an open PeersActivity and starts it anew, so OnCreate reads these
+         // extras.
          intent.AddFlags(ActivityFlags.ClearTop);
          intent.PutExtra("type", type);
          intent.PutExtra("peer", peer);
