@@ -34,7 +34,7 @@ namespace Ghost.Droid.Dialog {
             var holder = new DialogItemViewHolder(text);
             text.Click += (sender, e) => {
                 // A holder not bound to a position reports -1.
-                if (holder.AdapterPosition == -1) {
+                if (holder.AdapterPosition == RecyclerView.NoPosition) {
                     return;
                 }
                 items[holder.AdapterPosition].Click();

@@ -35,13 +35,11 @@ namespace Ghost.Droid.Dialog
 
         private void InitView()
         {
-            // -1 and -2 are MATCH_PARENT and WRAP_CONTENT: full width, height wrapping the
-            // content.
-            var root = new FrameLayout(Context) { LayoutParameters = new FrameLayout.LayoutParams(-1, -2) };
+            var root = new FrameLayout(Context) { LayoutParameters = new FrameLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent) };
             root.SetBackgroundColor(Color.Transparent);
 
             var content = new LinearLayout(Context);
-            var contentLayoutParams = new FrameLayout.LayoutParams(-1, -2);
+            var contentLayoutParams = new FrameLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
             var contentMargin = PXConvertor.GetInstance().ToPX(26);
             // No bottom margin, so the bottom strip from CreateBottom lines up with the lower edge
             // of the dialog.
@@ -74,7 +72,7 @@ namespace Ghost.Droid.Dialog
 
             view.SetImageResource(Resource.Drawable.close_button);
             view.SetBackgroundColor(Color.Transparent);
-            var layoutParams = new FrameLayout.LayoutParams(-2, -2);
+            var layoutParams = new FrameLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             view.LayoutParameters = layoutParams;
             view.SetPadding(0, 0, 0, 0);
             layoutParams.Gravity = GravityFlags.Top | GravityFlags.Right;
@@ -98,7 +96,7 @@ namespace Ghost.Droid.Dialog
             var result = new TextView(Context) { Text = "Type in your friend's ID to connect"};
             result.SetTextColor(new Color(255, 255, 255));
             result.SetTextSize(ComplexUnitType.Sp, 20);
-            var layoutParams = new LinearLayout.LayoutParams(-2, -2);
+            var layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             layoutParams.BottomMargin = PXConvertor.GetInstance().ToPX(18);
             result.LayoutParameters = layoutParams;
             result.SetTypeface(result.Typeface, TypefaceStyle.Bold);
@@ -112,7 +110,7 @@ namespace Ghost.Droid.Dialog
             // Width is fixed only after base.Show(), because the window layout set before showing
             // is overridden. It leaves 16 px-converted units of screen edge in total.
             int width = ScreenResolution.GetInstance().Width() - PXConvertor.GetInstance().ToPX(16);
-            Window.SetLayout(width, -2);
+            Window.SetLayout(width, ViewGroup.LayoutParams.WrapContent);
         }
 
         private TextView CreateTextView(Color color)
@@ -140,7 +138,7 @@ namespace Ghost.Droid.Dialog
         private LinearLayout CreateBottom()
         {
             LinearLayout result = new LinearLayout(Context);
-            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(-1, -2);
+            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
             layoutParams.SetMargins(0, PXConvertor.GetInstance().ToPX(20), 0, 0);
             layoutParams.Gravity = GravityFlags.Bottom | GravityFlags.CenterHorizontal;
             result.LayoutParameters = layoutParams;
@@ -155,7 +153,7 @@ namespace Ghost.Droid.Dialog
         {
             var result = new ImageView(Context);
             result.SetBackgroundResource(Resource.Drawable.dialog_bottom_left);
-            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(-2, -2);
+            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             result.LayoutParameters = layoutParams;
             layoutParams.Gravity = GravityFlags.Left;
             layoutParams.Weight = 0;
@@ -167,7 +165,7 @@ namespace Ghost.Droid.Dialog
             result.SetBackgroundColor(new Color(255, 255, 255));
             // The middle strip takes the leftover width through Weight 1 and is 17 units tall; the
             // two corner images keep their own size through Weight 0.
-            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(-1, PXConvertor.GetInstance().ToPX(17));
+            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, PXConvertor.GetInstance().ToPX(17));
             result.LayoutParameters = layoutParams;
             layoutParams.Gravity = GravityFlags.Bottom;
             layoutParams.Weight = 1;
@@ -178,7 +176,7 @@ namespace Ghost.Droid.Dialog
         {
             var result = new ImageView(Context);
             result.SetBackgroundResource(Resource.Drawable.dialog_bottom_right);
-            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(-2, -2);
+            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             result.LayoutParameters = layoutParams;
             layoutParams.Gravity = GravityFlags.Right;
             layoutParams.Weight = 0;
@@ -398,12 +396,12 @@ namespace Ghost.Droid.Dialog
                     return null;
                 }
 
-                var result = Shared.Util.UserCreator.AvailableChar();
+                var allowedChars = Shared.Util.UserCreator.AvailableChar();
                 // Every character of the source is checked, so a pasted string is accepted only
                 // when all of it is allowed.
-                var check = source.ToString().Substring(start, end - start);
+                var inserted = source.ToString().Substring(start, end - start);
 
-                if(check.All(c => result.IndexOf(c) >= 0))
+                if(inserted.All(c => allowedChars.IndexOf(c) >= 0))
                 {
                     return null;
                 }

@@ -239,8 +239,7 @@ namespace Ghost.Droid.Dialog {
                 player.Start();
             } else {
                 try {
-                    UriProvider uriProvider = new UriProvider(row);
-                    Android.Net.Uri uri = uriProvider.Provide();
+                    Android.Net.Uri uri = new UriProvider(row).Provide();
                     if (uri == null) {
                         return;
                     }
@@ -340,8 +339,8 @@ namespace Ghost.Droid.Dialog {
             layoutParams.Weight = 0;
             currentTime.LayoutParameters = layoutParams;
 
-            int margin = PXConvertor.GetInstance().ToPX(20);
-            currentTime.SetPadding(margin, 0, 0, 0);
+            int padding = PXConvertor.GetInstance().ToPX(20);
+            currentTime.SetPadding(padding, 0, 0, 0);
 
             return currentTime;
         }
@@ -375,8 +374,8 @@ namespace Ghost.Droid.Dialog {
             layoutParams.Weight = 0;
             totalTime.LayoutParameters = layoutParams;
 
-            int margin = PXConvertor.GetInstance().ToPX(20);
-            totalTime.SetPadding(0, 0, margin, 0);
+            int padding = PXConvertor.GetInstance().ToPX(20);
+            totalTime.SetPadding(0, 0, padding, 0);
 
             return totalTime;
         }
@@ -432,8 +431,8 @@ namespace Ghost.Droid.Dialog {
                 }
                 // Maps bar position back to milliseconds: 250 of 1000 on a 120000 ms track gives
                 // 30000. The cast to long keeps the product from overflowing.
-                int nextDuration = (int)((long)dialog.Duration() * progress / seekBar.Max);
-                dialog.SeekTo(nextDuration);
+                int seekPosition = (int)((long)dialog.Duration() * progress / seekBar.Max);
+                dialog.SeekTo(seekPosition);
             }
 
             public void OnStartTrackingTouch(SeekBar seekBar) {

@@ -66,11 +66,9 @@ namespace Ghost.Droid.Dialog
             editView.SetTextColor(new Color(51, 51, 51));
             editView.SetSingleLine();
             editView.SetTextSize(ComplexUnitType.Sp, 24);
-            // Puts the cursor at the end of the current name. This is only valid while profile
-            // fits within the 64-character filter, since the filter does not shorten text set
-            // before it is applied.
+            // Puts the cursor at the end of the current name.
             editView.SetSelection(profile.Length);
-            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(-1, -2);
+            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
             var margin = PXConvertor.GetInstance().ToPX(15);
             layoutParams.SetMargins(margin, 0, margin, margin);
             editView.LayoutParameters = layoutParams;
@@ -83,7 +81,7 @@ namespace Ghost.Droid.Dialog
         private Button CreateModify()
         {
             Button view = new Button(Context);
-            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(-1, -2);
+            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
             view.LayoutParameters = layoutParams;
             view.SetTextColor(Color.White);
             view.SetBackgroundColor(new Color(51, 51, 51));

@@ -44,7 +44,7 @@ namespace Ghost.Droid.Dialog
         {
             base.Show();
             int width = ScreenResolution.GetInstance().Width() - PXConvertor.GetInstance().ToPX(16);
-            Window.SetLayout(width, -2);
+            Window.SetLayout(width, ViewGroup.LayoutParams.WrapContent);
         }
 
         private TextView CreateDescription()
@@ -71,7 +71,7 @@ namespace Ghost.Droid.Dialog
             var view = new ImageButton(Context);
             view.SetImageResource(Resource.Drawable.share_button);
             view.SetBackgroundColor(Color.Transparent);
-            view.LayoutParameters = new LinearLayout.LayoutParams(-1, -2);
+            view.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
             view.Click += (sender, e) => {
                 Share();
                 Dismiss();

@@ -37,12 +37,12 @@ namespace Ghost.Droid.Dialog
         {
             var root = new FrameLayout(Context);
             root.SetPadding(0, 0, 0, 0);
-            root.LayoutParameters = new FrameLayout.LayoutParams(-1, -2);
+            root.LayoutParameters = new FrameLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
             root.SetBackgroundColor(Color.Transparent);
 
             var content = new LinearLayout(Context);
             content.SetPadding(0, 0, 0, 0);
-            var contentLayoutParams = new FrameLayout.LayoutParams(-1, -2);
+            var contentLayoutParams = new FrameLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
             var contentMargin = PXConvertor.GetInstance().ToPX(26);
             contentLayoutParams.SetMargins(contentMargin, contentMargin, contentMargin, 0);
             content.LayoutParameters = contentLayoutParams;
@@ -69,13 +69,13 @@ namespace Ghost.Droid.Dialog
             // Resized after base.Show() so the window uses nearly the full screen width, 16
             // converted units less.
             int width = ScreenResolution.GetInstance().Width() - PXConvertor.GetInstance().ToPX(16);
-            Window.SetLayout(width, -2);
+            Window.SetLayout(width, ViewGroup.LayoutParams.WrapContent);
         }
 
         private LinearLayout CreateBottom()
         {
             LinearLayout result = new LinearLayout(Context);
-            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(-1, -2) {Gravity = GravityFlags.Bottom | GravityFlags.CenterHorizontal };
+            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent) {Gravity = GravityFlags.Bottom | GravityFlags.CenterHorizontal };
             result.LayoutParameters = layoutParams;
             result.Orientation = Orientation.Horizontal;
             result.AddView(CreateBottomLeft());
@@ -88,7 +88,7 @@ namespace Ghost.Droid.Dialog
         {
             var result = new ImageView(Context);
             result.SetBackgroundResource(Resource.Drawable.dialog_bottom_left);
-            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(-2, -2);
+            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             result.LayoutParameters = layoutParams;
             layoutParams.Gravity = GravityFlags.Left;
             layoutParams.Weight = 0;
@@ -100,7 +100,7 @@ namespace Ghost.Droid.Dialog
             result.SetBackgroundColor(new Color(255, 255, 255));
             // The bottom-centre strip fills the width left between the corner images (Weight 1)
             // and is 17 units tall.
-            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(-1, PXConvertor.GetInstance().ToPX(17));
+            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, PXConvertor.GetInstance().ToPX(17));
             result.LayoutParameters = layoutParams;
             layoutParams.Gravity = GravityFlags.Bottom;
             layoutParams.Weight = 1;
@@ -111,7 +111,7 @@ namespace Ghost.Droid.Dialog
         {
             var result = new ImageView(Context);
             result.SetBackgroundResource(Resource.Drawable.dialog_bottom_right);
-            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(-2, -2);
+            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             result.LayoutParameters = layoutParams;
             layoutParams.Gravity = GravityFlags.Right;
             layoutParams.Weight = 0;
@@ -121,7 +121,7 @@ namespace Ghost.Droid.Dialog
         private TextView CreateUserView()
         {
             var view = new TextView(Context);
-            var layoutParams = new LinearLayout.LayoutParams(-1, -2);
+            var layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
             view.Gravity = GravityFlags.Center;
             layoutParams.BottomMargin = PXConvertor.GetInstance().ToPX(20);
             view.LayoutParameters = layoutParams;
@@ -148,7 +148,7 @@ namespace Ghost.Droid.Dialog
             var result = new TextView(Context) { Text = "CREATED ID!" };
             result.SetTextColor(new Color(255, 255, 255));
             result.SetTextSize(ComplexUnitType.Sp, 20);
-            var layoutParams = new LinearLayout.LayoutParams(-2, -2);
+            var layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             layoutParams.BottomMargin = PXConvertor.GetInstance().ToPX(18);
             result.LayoutParameters = layoutParams;
             result.SetTypeface(result.Typeface, TypefaceStyle.Bold);
@@ -166,7 +166,7 @@ namespace Ghost.Droid.Dialog
 
             view.SetImageResource(Resource.Drawable.share_button);
             view.SetBackgroundColor(Color.Transparent);
-            var layoutParams = new LinearLayout.LayoutParams(-2, -2);
+            var layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             view.LayoutParameters = layoutParams;
             view.SetPadding(0, 0, 0, 0);
             layoutParams.Gravity = GravityFlags.CenterHorizontal;
@@ -182,7 +182,7 @@ namespace Ghost.Droid.Dialog
 
             view.SetImageResource(Resource.Drawable.close_button);
             view.SetBackgroundColor(Color.Transparent);
-            var layoutParams = new FrameLayout.LayoutParams(-2, -2);
+            var layoutParams = new FrameLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             view.LayoutParameters = layoutParams;
             view.SetPadding(0, 0, 0, 0);
             // Placed in the FrameLayout after the content, so it overlaps the content's top-right

@@ -97,8 +97,8 @@ namespace Ghost.Droid.Gallery
         }
 
         /// <summary>
-        /// Returns a power of two that keeps both halved dimensions above 512; e.g. 1080x1920
-        /// halves to 540x960, 540/2 is not above 512, so the result is 1.
+        /// Doubles from 1 while both halved dimensions divided by it stay above 512; e.g. 1080x1920
+        /// halves to 540x960, both above 512, so the result is 2, as 540/2 is not above 512.
         /// </summary>
         private int CalInSampleSize(int width, int height)
         {

@@ -13,12 +13,12 @@ namespace Ghost.Droid.Gallery
 	{
 		private SeekBar seekBar;
 		private TextView totalTime, currentTime;
-		private readonly VideoPlayerView videoView;
+		private readonly VideoPlayerView playerView;
 		private ImageButton playButton, forwardButton, backwardButton;
 
-		public VideoControllerView(Context context, VideoPlayerView videoView) : base(context)
+		public VideoControllerView(Context context, VideoPlayerView playerView) : base(context)
 		{
-			this.videoView = videoView;
+			this.playerView = playerView;
 			this.InitView();
 		}
 
@@ -133,7 +133,7 @@ namespace Ghost.Droid.Gallery
 			this.seekBar.SetThumb(base.Context.GetDrawable(Resource.Drawable.thumb));
 			this.seekBar.ProgressDrawable = base.Context.GetDrawable(Resource.Drawable.progress);
 
-			this.seekBar.SetOnSeekBarChangeListener(new ChangeListener(this.videoView));
+			this.seekBar.SetOnSeekBarChangeListener(new ChangeListener(this.playerView));
 
 			return this.seekBar;
 		}
@@ -145,20 +145,20 @@ namespace Ghost.Droid.Gallery
 			this.playButton.SetBackgroundColor(Color.Transparent);
 			this.playButton.Click += (object sender, EventArgs ev) =>
 			{
-				if (this.videoView == null)
+				if (this.playerView == null)
 				{
 					return;
 				}
 
 				// Each control interaction calls ShowController before acting on playback.
-				this.videoView.ShowController();
-				if (this.videoView.IsPlaying())
+				this.playerView.ShowController();
+				if (this.playerView.IsPlaying())
 				{
-					this.videoView.Pause();
+					this.playerView.Pause();
 				}
 				else
 				{
-					this.videoView.Start();
+					this.playerView.Start();
 				}
 			};
 
@@ -182,20 +182,20 @@ namespace Ghost.Droid.Gallery
 			this.forwardButton.SetBackgroundColor(Color.Transparent);
 			this.forwardButton.Click += (object sender, EventArgs ev) =>
 			{
-				if (this.videoView == null)
+				if (this.playerView == null)
 				{
 					return;
 				}
 
-				this.videoView.ShowController();
-				if (this.videoView.CanSeekForward())
+				this.playerView.ShowController();
+				if (this.playerView.CanSeekForward())
 				{
 					int seekSize = 3000;
 					// A forward skip that would reach or pass the end is dropped rather than
 					// clamped, so the last 3 s cannot be skipped into.
-					if (this.videoView.CurrentPosition() + seekSize < this.videoView.Duration())
+					if (this.playerView.CurrentPosition() + seekSize < this.playerView.Duration())
 					{
-						this.videoView.SeekTo(this.videoView.CurrentPosition() + seekSize);
+						this.playerView.SeekTo(this.playerView.CurrentPosition() + seekSize);
 					}
 				}
 			};
@@ -221,23 +221,23 @@ namespace Ghost.Droid.Gallery
 			this.backwardButton.SetBackgroundColor(Color.Transparent);
 			this.backwardButton.Click += (object sender, EventArgs ev) =>
 			{
-				if (this.videoView == null)
+				if (this.playerView == null)
 				{
 					return;
 				}
 
-				this.videoView.ShowController();
-				if (this.videoView.CanSeekBackward())
+				this.playerView.ShowController();
+				if (this.playerView.CanSeekBackward())
 				{
 					int seekSize = 3000;
 					// A backward skip that would go below zero is clamped to the start.
-					if (this.videoView.CurrentPosition() - seekSize < 0)
+					if (this.playerView.CurrentPosition() - seekSize < 0)
 					{
-						this.videoView.SeekTo(0);
+						this.playerView.SeekTo(0);
 					}
 					else
 					{
-						this.videoView.SeekTo(this.videoView.CurrentPosition() - seekSize);
+						this.playerView.SeekTo(this.playerView.CurrentPosition() - seekSize);
 					}
 				}
 			};
@@ -309,7 +309,7 @@ namespace Ghost.Droid.Gallery
 
 			// The animated SetProgress overload exists only from API 24; older devices set
 			// Progress directly.
-			if ((int)Build.VERSION.SdkInt >= 24)
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
 			{
 				this.seekBar.SetProgress(progress, true);
 			}
@@ -359,24 +359,24 @@ namespace Ghost.Droid.Gallery
 
 		private class ChangeListener : Java.Lang.Object, SeekBar.IOnSeekBarChangeListener
 		{
-			private readonly VideoPlayerView videoView;
+			private readonly VideoPlayerView playerView;
 			private bool touched;
 
-			public ChangeListener(VideoPlayerView videoView)
+			public ChangeListener(VideoPlayerView playerView)
 			{
-				this.videoView = videoView;
+				this.playerView = playerView;
 			}
 
 			public void OnProgressChanged(SeekBar seekBar, int progress, bool fromUser)
 			{
-				if (this.videoView == null)
+				if (this.playerView == null)
 				{
 					return;
 				}
 
 				// Playback is paused on touch start, so seeking happens only while not playing;
 				// updates during playback never seek.
-				if (this.videoView.IsPlaying())
+				if (this.playerView.IsPlaying())
 				{
 					return;
 				}
@@ -389,13 +389,13 @@ namespace Ghost.Droid.Gallery
 					return;
 				}
 
-				this.videoView.ShowController();
+				this.playerView.ShowController();
 
 				// Maps the 0..Max slider range back to milliseconds, widened to long for the same
 				// overflow reason; e.g. progress 500 of 1000 on a 240,000 ms video seeks to
 				// 120,000.
-				int pos = (int)((long)this.videoView.Duration() * progress / seekBar.Max);
-				this.videoView.SeekTo(pos);
+				int pos = (int)((long)this.playerView.Duration() * progress / seekBar.Max);
+				this.playerView.SeekTo(pos);
 			}
 
 			public void OnStartTrackingTouch(SeekBar seekBar)
@@ -403,25 +403,25 @@ namespace Ghost.Droid.Gallery
 				// Set before the null check so the flag still tracks the touch even without a
 				// player.
 				this.touched = true;
-				if (this.videoView == null)
+				if (this.playerView == null)
 				{
 					return;
 				}
 
-				this.videoView.Pause();
+				this.playerView.Pause();
 			}
 
 			public void OnStopTrackingTouch(SeekBar seekBar)
 			{
 				this.touched = false;
-				if (this.videoView == null)
+				if (this.playerView == null)
 				{
 					return;
 				}
 
 				// Playback always resumes on release, even if the video was paused before the
 				// drag.
-				this.videoView.Start();
+				this.playerView.Start();
 			}
 		}
 	}

@@ -294,14 +294,14 @@ namespace Ghost.Droid.Gallery
         // 経過時間を更新するタスク
         public class UpdateProgressTask : AsyncTask
         {
-            private readonly VideoPlayerView videoView;
+            private readonly VideoPlayerView playerView;
             private readonly VideoControllerView controllerView;
             private readonly Android.Net.Uri uri;
 
-            public UpdateProgressTask(VideoPlayerView videoView, VideoControllerView controllerView, Android.Net.Uri uri)
+            public UpdateProgressTask(VideoPlayerView playerView, VideoControllerView controllerView, Android.Net.Uri uri)
             {
                 this.uri = uri;
-                this.videoView = videoView;
+                this.playerView = playerView;
                 this.controllerView = controllerView;
             }
 
@@ -313,13 +313,13 @@ namespace Ghost.Droid.Gallery
             {
                 try {
                     while (true) {
-                        if (videoView == null) {
+                        if (playerView == null) {
                             // 途中で停止された場合
                             break;
                         }
-                        int duration = videoView.Duration();
-                        int position = videoView.CurrentPosition();
-                        PublishProgress(position, duration, videoView.IsPlaying());
+                        int duration = playerView.Duration();
+                        int position = playerView.CurrentPosition();
+                        PublishProgress(position, duration, playerView.IsPlaying());
                         Thread.Sleep(100);
                     }
                 } catch (Java.Lang.Exception) {
@@ -343,13 +343,13 @@ namespace Ghost.Droid.Gallery
                     if (duration > 0) {
                         controllerView.Update(position, duration, isPlaying);
                     }
-                    if (videoView != null) {
+                    if (playerView != null) {
                         // The play icon tracks playing state, so pausing from any source shows it
                         // again.
                         if (isPlaying) {
-                            videoView.HideIconView();
+                            playerView.HideIconView();
                         } else {
-                            videoView.ShowIconView();
+                            playerView.ShowIconView();
                         }
                     }
                 }
