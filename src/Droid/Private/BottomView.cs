@@ -153,7 +153,7 @@ namespace Ghost.Droid.Private
             intent.SetType(type);
             intent.AddCategory(Intent.CategoryOpenable);
             // ExtraAllowMultiple exists from API 19 on, so older devices return a single item.
-            if ((int)Build.VERSION.SdkInt >= 19)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
             {
                 intent.PutExtra(Intent.ExtraAllowMultiple, true);
             }
@@ -176,10 +176,10 @@ namespace Ghost.Droid.Private
             offlineView.Gravity = GravityFlags.Center;
             // Fills the whole bottom area with a 4 dp inset, so it hides the input row while
             // offline.
-            var attach = new FrameLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.MatchParent);
-            var marginBottom = PXConvertor.GetInstance().ToPX(4);
-            attach.SetMargins(marginBottom, marginBottom, marginBottom, marginBottom);
-            offlineView.LayoutParameters = attach;
+            var layoutParams = new FrameLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.MatchParent);
+            var margin = PXConvertor.GetInstance().ToPX(4);
+            layoutParams.SetMargins(margin, margin, margin, margin);
+            offlineView.LayoutParameters = layoutParams;
             offlineView.SetPadding(0, 0, 0, 0);
             offlineView.Text = "Network is offline";
             offlineView.SetTextColor(new Color(252, 158, 11));
@@ -212,7 +212,7 @@ namespace Ghost.Droid.Private
         /// True while the text entry or the recorder is open, so the caller can close those before
         /// handling back.
         /// </summary>
-        public bool IsAcvitiy()
+        public bool IsActive()
         {
             if (IsShowPutText())
             {
@@ -224,7 +224,7 @@ namespace Ghost.Droid.Private
             }
             return false;
         }
-        public void Deactivity()
+        public void Deactivate()
         {
             HidePutText();
             HideRecordAudio();

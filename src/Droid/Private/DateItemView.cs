@@ -9,7 +9,7 @@ using Ghost.Droid.Util;
 namespace Ghost.Droid.Private
 {
     /// <summary>
-    /// Date separator: a centred label with a 1 px grey line on each side.
+    /// Date separator: a centred label with a 1 dp grey line on each side.
     /// </summary>
     public class DateItemView : LinearLayout
     {

@@ -51,7 +51,7 @@ namespace Ghost.Droid.Private
             int padding = PXConvertor.GetInstance().ToPX(10);
             cardView.SetContentPadding(padding, padding, padding, padding);
 
-            cardView.SetCardBackgroundColor((Int32)Android.Graphics.Color.LightBlue);
+            cardView.SetCardBackgroundColor(Android.Graphics.Color.LightBlue);
             cardView.MaxCardElevation = 15;
             cardView.CardElevation = 9;
 

@@ -37,7 +37,7 @@ namespace Ghost.Droid.Private
             int padding = PXConvertor.GetInstance().ToPX(10);
             SetPadding(padding, padding, padding, padding);
              
-            LayoutParameters = new LayoutParams((int)RowItemViewLength.MidWidth(), ViewGroup.LayoutParams.WrapContent);
+            LayoutParameters = new LayoutParams(RowItemViewLength.MidWidth(), ViewGroup.LayoutParams.WrapContent);
         }
 
         private TextView CreateName()

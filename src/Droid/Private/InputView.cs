@@ -9,7 +9,7 @@ using Ghost.Droid.Util;
 namespace Ghost.Droid.Private
 {
     /// <summary>
-    /// Row of six equal-weight buttons under a one-pixel grey divider; each tap reports its
+    /// Row of six equal-weight buttons under a 1 dp grey divider; each tap reports its
     /// TypeEnum through inputEvent.
     /// </summary>
     public class InputView : LinearLayout

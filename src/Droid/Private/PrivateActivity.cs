@@ -61,7 +61,7 @@ namespace Ghost.Droid.Private
 
                 int pos = manager.FindFirstVisibleItemPosition();
 
-                if (pos == -1 || pos == 0)
+                if (pos == RecyclerView.NoPosition || pos == 0)
                 {
                     bottomEvent?.Invoke();
                 }
@@ -398,7 +398,7 @@ namespace Ghost.Droid.Private
             // jump button is shown so the reading position is kept.
             int pos = manager.FindFirstVisibleItemPosition();
 
-            if (pos == -1 || pos == 0)
+            if (pos == RecyclerView.NoPosition || pos == 0)
             {
                 recycler.ScrollToPosition(0);
                 return;
@@ -531,7 +531,7 @@ namespace Ghost.Droid.Private
         {
             // Setting the navigation bar colour needs API 21 or later; the decor background is set
             // on every version.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop)
             {
                 Window.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
                 Window.SetNavigationBarColor(Color.ParseColor("#333333"));
@@ -566,7 +566,7 @@ namespace Ghost.Droid.Private
             // Weight 1 with full height lets the content area take all space left after the bottom
             // view.
             LinearLayout.LayoutParams pFrame 
-                = new LinearLayout.LayoutParams(-1, -1);
+                = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.MatchParent);
             pFrame.Weight = 1;
             frameLayout.LayoutParameters = pFrame;
             root.AddView(frameLayout);
@@ -622,9 +622,9 @@ namespace Ghost.Droid.Private
             {
                 // Back closes an active bottom view first and leaves the activity only when
                 // nothing is open there.
-                if (bottomView.IsAcvitiy())
+                if (bottomView.IsActive())
                 {
-                    bottomView.Deactivity();
+                    bottomView.Deactivate();
                     return;
                 }
             }
@@ -639,12 +639,12 @@ namespace Ghost.Droid.Private
             recycler.SetBackgroundColor(new Color(233, 233, 233));
             // ReverseLayout puts index 0 at the bottom, which the scroll checks and
             // ScrollToPosition(0) rely on.
-            var p = new LinearLayoutManager(this)
+            var layoutManager = new LinearLayoutManager(this)
             {
                 ReverseLayout = true
             };
 
-            recycler.SetLayoutManager(p);
+            recycler.SetLayoutManager(layoutManager);
 
             recycler.AddOnScrollListener(new ScrollListener(()=> {
                 if(scrollToBottom != null)
@@ -683,7 +683,7 @@ namespace Ghost.Droid.Private
             {
                 // Multi-select results come through ClipData on API 19 and later; at most 3 files
                 // are uploaded and the rest are dropped after a toast.
-                if(data.ClipData != null && (int)Android.OS.Build.VERSION.SdkInt >= 19)
+                if(data.ClipData != null && Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Kitkat)
                 {
                     if (data.ClipData.ItemCount > 3)
                     {
@@ -780,9 +780,9 @@ namespace Ghost.Droid.Private
             // OnDestroy clears rowBroker while the copy may still run, so the broker is kept here.
             var broker = rowBroker;
             // A new GUID as the file name keeps each copied file separate.
-            var file = string.Format("{0}", Guid.NewGuid());
+            var fileName = string.Format("{0}", Guid.NewGuid());
             Android.Net.Uri dstUri = Android.Net.Uri.Parse
-                    ("file://" + new TransferFileUri(file).UploadSource());
+                    ("file://" + new TransferFileUri(fileName).UploadSource());
 
             RemoteToLocal save = new RemoteToLocal(uri, dstUri);
 
@@ -812,9 +812,9 @@ namespace Ghost.Droid.Private
 
         private bool IsRemoteContents(Android.Net.Uri uri)
         {
-            RealPath o = new RealPath(uri);
+            RealPath realPath = new RealPath(uri);
 
-            if(o.GetUri() == null)
+            if(realPath.GetUri() == null)
             {
                 return true;
             }

@@ -106,15 +106,13 @@ namespace Ghost.Droid.Private
             editText.SetHintTextColor(new Android.Graphics.Color(153, 153, 153));
             editText.SetTextSize(Android.Util.ComplexUnitType.Sp, 19.0f);
             editText.SetTextColor(new Android.Graphics.Color(51, 51, 51));
-            var attach = new LinearLayout.LayoutParams(LayoutParams.MatchParent, LayoutParams.WrapContent);
+            var layoutParams = new LinearLayout.LayoutParams(LayoutParams.MatchParent, LayoutParams.WrapContent);
             var marginLeftRight = PXConvertor.GetInstance().ToPX(14);
-            attach.SetMargins(marginLeftRight, 0, marginLeftRight, 0);
-            editText.LayoutParameters = attach;
+            layoutParams.SetMargins(marginLeftRight, 0, marginLeftRight, 0);
+            editText.LayoutParameters = layoutParams;
             editText.SetBackgroundResource(Resource.Drawable.edit_text_bottom_border);
             // Caps the height at eight lines; longer text scrolls inside the field.
-            var lineHeight = editText.LineHeight;
-            var maxheight = lineHeight * 8;
-            editText.SetMaxHeight(maxheight);
+            editText.SetMaxHeight(editText.LineHeight * 8);
 
             return editText;
         }

@@ -44,8 +44,7 @@ namespace Ghost.Droid.Private
         }
         private File CreateFile()
         {
-            TempFile tempFile = new TempFile();
-            return tempFile.CreateSound();
+            return new TempFile().CreateSound();
         }
         /// <summary>
         /// Uses whatever file the last Start created, so sending before any recording has started

@@ -147,10 +147,9 @@ namespace Ghost.Droid.Private
                 index++;
             }
 
-            int size = list.Count;
             // Running off the end means row is older than everything shown, so it is appended with
             // a header of its own; this also covers an empty list.
-            if (index >= size)
+            if (index >= list.Count)
             {
                 if (addDate)
                 {
@@ -592,7 +591,7 @@ namespace Ghost.Droid.Private
         {
             if (holder is RowItemViewHolder rowHolder)
             {
-                if (holder.AdapterPosition == -1)
+                if (holder.AdapterPosition == NoPosition)
                 {
                     return;
                 }
@@ -739,22 +738,22 @@ namespace Ghost.Droid.Private
         /// </summary>
         public List<Row> ImageVideoList()
         {
-            List<Row> list = new List<Row>();
-            foreach (RowItemWrapper wrapper in this.list)
+            List<Row> mediaRows = new List<Row>();
+            foreach (RowItemWrapper wrapper in list)
             {
                 if (wrapper.IsRow())
                 {
                     if (wrapper.GetItemType() == RowItemWrapper.ItemType.Image)
                     {
-                        list.Add(wrapper.GetRow());
+                        mediaRows.Add(wrapper.GetRow());
                     }
                     else if (wrapper.GetItemType() == RowItemWrapper.ItemType.Video)
                     {
-                        list.Add(wrapper.GetRow());
+                        mediaRows.Add(wrapper.GetRow());
                     }
                 }
             }
-            return list;
+            return mediaRows;
         }
 
         private int FindIndex(List<Row> rowList, string rowKey, FlowEnum flow)

@@ -204,8 +204,7 @@ namespace Ghost.Droid.Private
 
         private void Open(Row row)
         {
-            bool res = LaunchPlayer(row);
-            if (res == false)
+            if (!LaunchPlayer(row))
             {
                 Toast.MakeText(Context, "File not supported", ToastLength.Short).Show();
             }

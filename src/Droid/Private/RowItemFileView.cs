@@ -152,9 +152,9 @@ namespace Ghost.Droid.Private
                 return false;
             }
 
-            File path = new UriProvider(row).ProvideFile();
+            File file = new UriProvider(row).ProvideFile();
 
-            if (path == null)
+            if (file == null)
             {
                 return false;
             }
@@ -170,7 +170,7 @@ namespace Ghost.Droid.Private
             // A content URI from the app's FileProvider is passed to the viewer. The authority
             // must match the provider declared in the manifest as package name plus
             // ".fileprovider", or this call throws.
-            Android.Net.Uri uri = FileProvider.GetUriForFile(Context, Context.ApplicationContext.PackageName + ".fileprovider", path);
+            Android.Net.Uri uri = FileProvider.GetUriForFile(Context, Context.ApplicationContext.PackageName + ".fileprovider", file);
 
             // MimeTypeMap expects the extension without a dot and in lower case, the form it has
             // registered. An unregistered extension returns null.
@@ -208,15 +208,15 @@ namespace Ghost.Droid.Private
         /// Returns the text after the last dot. For example, "a.tar.gz" gives "gz" and "report."
         /// gives an empty string. A name with no dot gives null.
         /// </summary>
-        private string GetExtention(string path)
+        private string GetExtention(string name)
         {
-            int index = path.LastIndexOf('.');
+            int index = name.LastIndexOf('.');
             if (index == -1)
             {
                 return null;
             }
 
-            return path.Substring(index + 1);
+            return name.Substring(index + 1);
         }
 
         private void LongClickEvent(object sender, System.EventArgs e)
@@ -273,8 +273,7 @@ namespace Ghost.Droid.Private
 
         private void Open(Row row)
         {
-            bool res = LaunchViewer(row);
-            if(res == false)
+            if(!LaunchViewer(row))
             {
                 Toast.MakeText(Context, "File not supported", ToastLength.Short).Show();
             }

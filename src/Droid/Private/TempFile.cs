@@ -19,8 +19,8 @@ namespace Ghost.Droid.Private
             {
                 // Example: prefix "VIDEO" at 14:05:09 on 3 March 2024 gives
                 // "VIDEO_20240303_140509".
-                string timeStamp = String.Format("{0}_{1}", prefix, DateTime.Now.ToString("yyyyMMdd_HHmmss"));
-                File f = new File(Android.Net.Uri.Parse("file://" + new TransferFileUri(timeStamp).UploadSource()).Path + "." + extension);
+                string baseName = String.Format("{0}_{1}", prefix, DateTime.Now.ToString("yyyyMMdd_HHmmss"));
+                File f = new File(Android.Net.Uri.Parse("file://" + new TransferFileUri(baseName).UploadSource()).Path + "." + extension);
 
                 // Two calls within the same second map to the same path, so the older file is
                 // deleted and replaced.

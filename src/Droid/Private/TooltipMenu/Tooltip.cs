@@ -40,20 +40,20 @@ namespace Ghost.Droid.Private.TooltipMenu
             AddView(menu);
 
             Coordinates anchor = new Coordinates(anchorView);
-            Coordinates dialog = new Coordinates((ViewGroup)anchorView.Parent);
+            Coordinates parent = new Coordinates((ViewGroup)anchorView.Parent);
             menu.Measure(0, 0);
             int height = menu.MeasuredHeight;
             if (IsUpArrow())
             {
                 // Below the anchor: offset by its top relative to the parent plus its own height;
                 // the action bar height makes up for the overlay's origin.
-                menu.TranslationY = anchor.Top - dialog.Top + ActionBarHeight() + anchor.Height;
+                menu.TranslationY = anchor.Top - parent.Top + ActionBarHeight() + anchor.Height;
             }
             else
             {
                 // Above the anchor: shifted up by the menu's measured height so the arrow touches
                 // the anchor's top.
-                menu.TranslationY = anchor.Top - dialog.Top + ActionBarHeight() - height;
+                menu.TranslationY = anchor.Top - parent.Top + ActionBarHeight() - height;
             }
         }
 
@@ -80,7 +80,7 @@ namespace Ghost.Droid.Private.TooltipMenu
                 Orientation = Orientation.Horizontal
             };
             layout.SetBackgroundResource(Resource.Drawable.Panel);
-            layout.LayoutParameters = new LinearLayout.LayoutParams(-2, -2);
+            layout.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
 
             // Each button is followed by a divider; only the last divider is kept so it can be
             // hidden after the loop.
@@ -127,7 +127,7 @@ namespace Ghost.Droid.Private.TooltipMenu
         private LinearLayout CreateDialog()
         {
             LinearLayout layout = new LinearLayout(Context);
-            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(-2, -2);
+            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             layout.LayoutParameters = layoutParams;
             layout.Orientation = Orientation.Vertical;
 
@@ -173,9 +173,9 @@ namespace Ghost.Droid.Private.TooltipMenu
         private bool IsUpArrow()
         {
             Coordinates anchor = new Coordinates(anchorView);
-            Coordinates dialog = new Coordinates((ViewGroup)anchorView.Parent);
+            Coordinates parent = new Coordinates((ViewGroup)anchorView.Parent);
 
-            if (anchor.Top - dialog.Top > PXConvertor.GetInstance().ToPX(62))
+            if (anchor.Top - parent.Top > PXConvertor.GetInstance().ToPX(62))
             {
                 return false;
             }
@@ -185,31 +185,31 @@ namespace Ghost.Droid.Private.TooltipMenu
 
         private ImageView CreateArrow(bool up)
         {
-            ImageView layout = new ImageView(Context);
-            layout.SetBackgroundColor(Color.Transparent);
+            ImageView arrow = new ImageView(Context);
+            arrow.SetBackgroundColor(Color.Transparent);
             if (up)
             {
-                layout.SetImageResource(Resource.Drawable.Top_Arrow);
+                arrow.SetImageResource(Resource.Drawable.Top_Arrow);
             }
             else
             {
-                layout.SetImageResource(Resource.Drawable.Bottom_Arrow);
+                arrow.SetImageResource(Resource.Drawable.Bottom_Arrow);
             }
-            layout.SetScaleType(ImageView.ScaleType.Center);
-            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(-2, -2);
-            layout.LayoutParameters = layoutParams;
-            return layout;
+            arrow.SetScaleType(ImageView.ScaleType.Center);
+            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+            arrow.LayoutParameters = layoutParams;
+            return arrow;
         }
 
         private LinearLayout CreateSplit(Context context)
         {
             LinearLayout layout = new LinearLayout(context);
-            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(-2, -1);
+            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.MatchParent);
             layout.LayoutParameters = layoutParams;
             layout.SetPadding(0, 0, 0, 0);
             View view = new View(context);
             view.SetBackgroundColor(Color.Black);
-            LinearLayout.LayoutParams imageLayoutParams = new LinearLayout.LayoutParams(PXConvertor.GetInstance().ToPX(2), -2);
+            LinearLayout.LayoutParams imageLayoutParams = new LinearLayout.LayoutParams(PXConvertor.GetInstance().ToPX(2), ViewGroup.LayoutParams.WrapContent);
             view.LayoutParameters = imageLayoutParams;
             layout.AddView(view);
             return layout;
@@ -237,16 +237,16 @@ namespace Ghost.Droid.Private.TooltipMenu
         private LinearLayout CreateButton(Context context, string text, int resID, SelectType type)
         {
             LinearLayout layout = new LinearLayout(context);
-            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(-2, -2);
+            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             layout.LayoutParameters = layoutParams;
             layout.SetPadding(0, 0, 0, 0);
             layout.SetBackgroundColor(Color.Transparent);
             layout.Orientation = Orientation.Vertical;
             layout.SetGravity(GravityFlags.Center);
             TextView title = new TextView(context);
-            LinearLayout.LayoutParams titleLayoutParams = new LinearLayout.LayoutParams(-2, -2);
-            int mg = PXConvertor.GetInstance().ToPX(5);
-            title.SetPadding(0, 0, 0, mg);
+            LinearLayout.LayoutParams titleLayoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+            int padding = PXConvertor.GetInstance().ToPX(5);
+            title.SetPadding(0, 0, 0, padding);
             title.Text = text;
             title.LayoutParameters = titleLayoutParams;
             title.SetTextColor(Color.White);
@@ -256,7 +256,7 @@ namespace Ghost.Droid.Private.TooltipMenu
             image.SetBackgroundColor(Color.Transparent);
             image.SetImageResource(resID);
             image.SetScaleType(ImageView.ScaleType.Center);
-            image.SetPadding(0, mg, 0, 0);
+            image.SetPadding(0, padding, 0, 0);
 
             LinearLayout.LayoutParams imageLayoutParams = new LinearLayout.LayoutParams(
                 PXConvertor.GetInstance().ToPX(52),
@@ -284,7 +284,7 @@ namespace Ghost.Droid.Private.TooltipMenu
         /// </summary>
         public void Show()
         {
-            Android.Widget.FrameLayout.LayoutParams layoutParams = new FrameLayout.LayoutParams(-1, -1);
+            Android.Widget.FrameLayout.LayoutParams layoutParams = new FrameLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
             ((Android.App.Activity)Context).AddContentView(this, layoutParams);
         }
 
