@@ -13,7 +13,7 @@ using ItemType = Ghost.Droid.Private.RowItemViewType.Type;
 
 namespace Ghost.Tests
 {
-    /// <summary>Jobs 7, 8, 14 to 17: texts between two connected devices, as their users see them.</summary>
+    /// <summary>Texts between two connected devices, as their users see them.</summary>
     public class ChatTests
     {
         private static readonly string Today = DateTime.Now.ToString("yyyy/MM/dd ddd", CultureInfo.GetCultureInfo("en-US"));
@@ -239,7 +239,7 @@ namespace Ghost.Tests
         }
     }
 
-    /// <summary>The rules those jobs rest on.</summary>
+    /// <summary>The rules the chat tests above rest on.</summary>
     public class ChatRuleTests
     {
         [Theory]

@@ -10,7 +10,7 @@ using SQLite;
 
 namespace Ghost.Tests
 {
-    /// <summary>Media steps (long press on a row, what a device received) and the media files tests make.</summary>
+    /// <summary>What a device received and stored (decrypted files, file metadata, files in Firebase storage), and the media files tests make.</summary>
     public sealed partial class Device
     {
         /// <summary>The contents of the files this device downloaded and decrypted.</summary>

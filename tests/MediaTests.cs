@@ -13,13 +13,13 @@ using Xunit;
 
 namespace Ghost.Tests
 {
-    /// <summary>Jobs 9 to 13: pictures, videos, voice notes and files between two connected devices.</summary>
+    /// <summary>Pictures, videos, voice notes and files between two connected devices.</summary>
     public class MediaTests
     {
         /// <summary>An inbound file row that is downloaded and decrypted (its icon), by name.</summary>
         private static string Done(string name, string icon = "@ic_doc") => icon + "\\s+LinearLayout\\s+TextView \"" + Regex.Escape(name) + "\"";
 
-        private static int SeekBar(string screen) => int.Parse(Regex.Match(screen, @"SeekBar (\d+)/").Groups[1].Value);
+        private static int SeekBarProgress(string screen) => int.Parse(Regex.Match(screen, @"SeekBar (\d+)/").Groups[1].Value);
 
         [Fact]
         public void PicturesFilesPhotoAndVideoAreSentShrunkUprightAndTheirMetadataReachesTheFriend()
@@ -202,9 +202,9 @@ namespace Ghost.Tests
                 Assert.Contains("-- dialog PlayDialog", a.TapAbove("\"voice.wav\""));
                 a.WaitFor("TextView \"00:01\"\\s+\\[\\d+\\] SeekBar \\d+/1000\\s+TextView \"00:02\"");
                 a.Tap("@pause");
-                int paused = SeekBar(a.Do("wait 300"));
-                Assert.Equal(paused, SeekBar(a.Do("wait 500")));
-                Assert.InRange(SeekBar(a.Do("type " + a.Number("SeekBar") + " 100")), 100, paused - 1);
+                int paused = SeekBarProgress(a.Do("wait 300"));
+                Assert.Equal(paused, SeekBarProgress(a.Do("wait 500")));
+                Assert.InRange(SeekBarProgress(a.Do("type " + a.Number("SeekBar") + " 100")), 100, paused - 1);
                 a.Do("back");
 
                 Assert.Contains("VideoPlayerView", a.TapAbove("video_play_icon"));
@@ -216,15 +216,15 @@ namespace Ghost.Tests
                 a.WaitFor("TextView \"00:01\"\\s+\\[\\d+\\] SeekBar \\d+/1000\\s+TextView \"00:10\"");
                 a.Tap("VideoPlayerView");
                 a.Tap("@stop");
-                paused = SeekBar(a.Do("wait 300"));
+                paused = SeekBarProgress(a.Do("wait 300"));
                 Assert.Contains("@play", a.Last);
-                Assert.Equal(paused, SeekBar(a.Do("wait 500")));
+                Assert.Equal(paused, SeekBarProgress(a.Do("wait 500")));
                 Assert.Contains("== PrivateActivity", a.Do("back"));
             }
         }
     }
 
-    /// <summary>The rules jobs 9, 11 and 18 rest on: picture shrinking and turning, video formats, file formats, encryption blocks, memory.</summary>
+    /// <summary>The rules the media tests rest on: picture shrinking and turning, video formats, file formats, encryption blocks, memory.</summary>
     public class MediaRuleTests
     {
         [Theory]

@@ -9,7 +9,7 @@ using File = System.IO.File;
 
 namespace Ghost.Tests
 {
-    /// <summary>Jobs 1 to 6: the first start, the main screen and the friends (invite, accept, profile, remove).</summary>
+    /// <summary>The first start, the main screen and the friends (invite, accept, profile, remove).</summary>
     public class PeerTests
     {
         [Fact]
