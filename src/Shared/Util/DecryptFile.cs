@@ -106,10 +106,7 @@ namespace Ghost.Shared.Util
 			catch( Exception ex )
 			{
                 Logger.Error( "DecryptFile", ex.ToString(), srcPath ); 
-                if( File.Exists( dstPath ) )
-                {
-                    File.Delete( dstPath );
-                }
+                FileRemover.GetInstance().Remove( dstPath );
 				return false;
 			}
 		}

@@ -92,10 +92,7 @@ namespace Ghost.Shared.Util
 			catch( Exception ex )
 			{
                 Logger.Error( "EncryptFile", ex.ToString(), srcPath ); 
-                if( File.Exists( dstPath ) )
-                {
-                    File.Delete( dstPath );
-                }
+                FileRemover.GetInstance().Remove( dstPath );
 				return false;
 			}
 		}
